@@ -16,7 +16,7 @@ namespace GameKit.IO
     /// Loads scene bundles through Unity's versioned cache, raising loader events and reporting
     /// download progress each frame.
     /// </summary>
-    public class DownloadHelper : MonoBehaviour
+    public class DownloadHelper : UnityEngine.MonoBehaviour
     {
         public static DownloadHelper Instance;
 
@@ -95,7 +95,7 @@ namespace GameKit.IO
 
             // Stored versions below 1 become 1, e.g. 0 gives "{baseUrl}/v1/{scene}.scene"; the
             // version is both in the URL and the cache key, so raising it forces a fresh download.
-            var version        = Math.Max(1, PlayerData.GetSceneDownloadVersion(sceneName));
+            var version        = System.Math.Max(1, PlayerData.GetSceneDownloadVersion(sceneName));
             // Scenes missing from the manifest get CRC 0, which tells Unity to skip the check.
             var crc            = DownloadManifest.GetCRC(sceneName);
             var url            = GetURL(string.Format("{0}/v{1}/{2}.scene", baseUrl, version, sceneName));

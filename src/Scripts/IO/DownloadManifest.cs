@@ -55,6 +55,11 @@ namespace Scripts.IO
             return manifest.ContainsKey(fileName) ? manifest[fileName].Version : defaultValue;
         }
 
+        public static string GetUrl(string fileName)
+        {
+            return GameKit.IO.DownloadHelper.GetURL(string.Format("{0}/v{1}/{2}.scene", GameKit.MonoBehaviour.MonoBehaviourSingleton<Scripts.Scene.Scene>.Instance.GetUrl(), GetVersion(fileName), fileName));
+        }
+
         public static long GetFileSize(string fileName)
         {
             return manifest.ContainsKey(fileName) ? manifest[fileName].FileSize : 0;

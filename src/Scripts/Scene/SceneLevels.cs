@@ -4,7 +4,6 @@ using GameKit.IO;
 using Scripts.Game;
 using Scripts.Scene;
 using UnityEngine;
-using Scripts.JsonFx;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

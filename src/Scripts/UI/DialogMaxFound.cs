@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Collections;
 using GameKit.Component;
-using GameKit.Localization;
 using GameKit.Logging;
 using Scripts.Locale;
 

@@ -4,13 +4,8 @@ using UnityEngine.Events;
 using System;
 using System.Collections;
 using GameKit;
-using GameKit.Audio;
-using GameKit.IoC;
-using GameKit.Localization;
 using GameKit.Logging;
-using GameKit.Messaging;
 using GameKit.Component;
-using EasyMobile;
 using Scripts.Audio;
 using Scripts.Game;
 using Scripts.Locale;
@@ -131,9 +126,9 @@ namespace Scripts.UI
 
 			int count = PlayerData.GetSpecialItemCount(PlayerData.CurrentSceneName);
 
-			// Outside tour mode the check marks always show; in tour mode only when every item was
+			// Outside relaxed mode the check marks always show; in relaxed mode only when every item was
 			// already collected and none was found this run.
-			bool showCheckMark = PlayerData.CurrentGameMode != GameMode.Tour || (!isSpecialItemFound && count == PlayerData.MaxSpecialItemCount);
+			bool showCheckMark = PlayerData.CurrentGameMode != GameMode.Relaxed || (!isSpecialItemFound && count == PlayerData.MaxSpecialItemCount);
 
 			SetupSpecialItems(PlayerData.MaxSpecialItemCount, showCheckMark, true);
 
@@ -146,7 +141,7 @@ namespace Scripts.UI
 
 		private void SetupDialog(object sender, EventArgs e)
 		{
-			if(PlayerData.CurrentGameMode == GameMode.Tour && isSpecialItemFound)
+			if(PlayerData.CurrentGameMode == GameMode.Relaxed && isSpecialItemFound)
 			{
 				int count = PlayerData.GetSpecialItemCount(PlayerData.CurrentSceneName);
 

@@ -213,7 +213,7 @@ namespace Scripts.UI
 
 			if (!PlayerData.GetIsUnlimitedGameModeUnlocked(sceneFileName))
 			{
-				var score = PlayerData.GetScore(sceneFileName, GameMode.Blitz);
+				var score = PlayerData.GetBestScore(sceneFileName, GameMode.Blitz);
 				var unlockedScore = ConfigData.GetInt("scene.unlimitedunlock");
 				// Unlimited unlocks when the Blitz score reaches the configured
 				// "scene.unlimitedunlock" value.

@@ -2,7 +2,6 @@ using GameKit.Logging;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Assertions;
 
 namespace Scripts.UI
 {

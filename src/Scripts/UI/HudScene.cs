@@ -5,7 +5,6 @@ using GameKit.Component;
 using GameKit.Logging;
 using GameKit.MonoBehaviour;
 using GameKit.Services;
-using Scripts.Camera;
 using Scripts.Game;
 using Scripts.Scene;
 using UnityEngine;

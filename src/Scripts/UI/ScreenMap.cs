@@ -15,7 +15,6 @@ using Newtonsoft.Json.Linq;
 using Scripts.Game;
 using Scripts.Scene;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Object = UnityEngine.Object;
@@ -188,6 +187,11 @@ namespace Scripts.UI
 			{
                 DebugAddCheats();
             }
+		}
+
+		public override IEnumerator Show(float duration)
+		{
+			yield return StartCoroutine(FadeIn(duration));
 		}
 
 		private void DebugAddCheats()

@@ -121,7 +121,7 @@ namespace Scripts.UI
 			totalProgress = 0;
 			downloadedCount = 0;
 
-			messageService.Send("OnPreLoaderComplete");
+			StartCoroutine(CheckForUpdates());
 		}
 
 		private void UpdateDiskInfo()
@@ -226,6 +226,11 @@ namespace Scripts.UI
 
 			yield return FadeOutAndWait();
 			messageService.Send("OnPreLoaderComplete");
+		}
+
+		private Coroutine FadeOutAndWait()
+		{
+			return StartCoroutine(FadeOut(0.5f));
 		}
 
 		private IEnumerator WaitForInternet()

@@ -1,9 +1,6 @@
 using System.Collections;
-using Component;
 using GameKit.MonoBehaviour;
-using Scripts.Level;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace Scripts.UI
 {

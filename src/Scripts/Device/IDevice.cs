@@ -1,0 +1,9 @@
+namespace Scripts.Device
+{
+    public interface IDevice
+    {
+        void Setup();
+
+        string GetDownloadSize();
+    }
+}

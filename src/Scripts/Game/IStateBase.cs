@@ -1,0 +1,7 @@
+namespace Scripts.Game
+{
+    public interface IStateBase
+    {
+        void StateUpdate();
+    }
+}

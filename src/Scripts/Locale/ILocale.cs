@@ -1,0 +1,6 @@
+namespace Scripts.Locale
+{
+    public interface ILocale
+    {
+    }
+}

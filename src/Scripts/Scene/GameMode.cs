@@ -1,0 +1,9 @@
+namespace Scripts.Scene
+{
+    public enum GameMode
+    {
+        Relaxed,
+        Blitz,
+        Unlimited
+    }
+}

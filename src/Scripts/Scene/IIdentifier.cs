@@ -1,0 +1,7 @@
+namespace Scripts.Scene
+{
+    public interface IIdentifier
+    {
+        string Id { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Scripts.Scene
+{
+    public interface ISelectableBy
+    {
+        bool IsEnabled { get; set; }
+    }
+}

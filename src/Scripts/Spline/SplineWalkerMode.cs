@@ -1,0 +1,7 @@
+namespace Scripts.Spline
+{
+    public enum SplineWalkerMode
+    {
+        Once
+    }
+}

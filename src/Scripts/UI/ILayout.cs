@@ -1,0 +1,6 @@
+namespace Scripts.UI
+{
+    public interface ILayout
+    {
+    }
+}

@@ -1,0 +1,94 @@
+// Stands in for HorizontalScrollSnap of the Unity UI Extensions: snaps the ScrollRect on its object to pages (the children of its content).
+using System;
+
+namespace UnityEngine.UI.Extensions
+{
+    [RequireComponent(typeof(ScrollRect))]
+    public class HorizontalScrollSnap : MonoBehaviour
+    {
+        public GameObject Pagination;
+        public GameObject NextButton;
+        public GameObject PrevButton;
+        private ScrollRect scrollRect;
+        private int screens = 1;
+        private int shown = -1;
+
+        private void Awake()
+        {
+            if (NextButton != null)
+            {
+                NextButton.GetComponent<Button>().onClick.AddListener(NextScreen);
+            }
+            if (PrevButton != null)
+            {
+                PrevButton.GetComponent<Button>().onClick.AddListener(PreviousScreen);
+            }
+        }
+
+        public void Init()
+        {
+            scrollRect = GetComponent<ScrollRect>();
+            screens = Math.Max(1, scrollRect.content.childCount);
+            GoTo(CurrentScreen());
+        }
+
+        public int CurrentScreen()
+        {
+            if (scrollRect == null)
+            {
+                Init();
+            }
+            var page = (int)Math.Round(scrollRect.horizontalNormalizedPosition * (screens - 1));
+            return Math.Max(0, Math.Min(screens - 1, page));
+        }
+
+        public void NextScreen()
+        {
+            GoTo(CurrentScreen() + 1);
+        }
+
+        public void PreviousScreen()
+        {
+            GoTo(CurrentScreen() - 1);
+        }
+
+        public void ChangeBulletsInfo(int currentScreen)
+        {
+            shown = currentScreen;
+            if (Pagination == null)
+            {
+                return;
+            }
+            for (var i = 0; i < Pagination.transform.childCount; i++)
+            {
+                var bullet = Pagination.transform.GetChild(i).GetComponent<Toggle>();
+                if (bullet != null)
+                {
+                    bullet.isOn = i == currentScreen;
+                }
+            }
+        }
+
+        private void Update()
+        {
+            if (scrollRect != null)
+            {
+                GoTo(CurrentScreen());
+            }
+        }
+
+        private void GoTo(int page)
+        {
+            page = Math.Max(0, Math.Min(screens - 1, page));
+            var position = screens > 1 ? (float)page / (screens - 1) : 0f;
+            if (scrollRect.horizontalNormalizedPosition != position)
+            {
+                scrollRect.horizontalNormalizedPosition = position;
+            }
+            if (page != shown)
+            {
+                ChangeBulletsInfo(page);
+            }
+        }
+    }
+}

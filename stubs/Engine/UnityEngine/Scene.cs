@@ -1,0 +1,282 @@
+// Stand-in for the Unity engine's API: camera, 2D physics queries, renderers, particles, animator, audio, canvas (written for this project).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    /// <summary>Orthographic only: the screen height spans 2 * orthographicSize world units around the camera position.</summary>
+    public class Camera : Behaviour
+    {
+        public bool orthographic = true;
+        public float orthographicSize = 5f, fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
+        public Color backgroundColor = Color.black;
+        public int cullingMask = -1;
+
+        public static Camera main => EngineLoop.Live().Where(g => g.activeInHierarchy && g.tag == "MainCamera")
+            .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
+        public float aspect => (float)Screen.width / Screen.height;
+        public int pixelWidth => Screen.width;
+        public int pixelHeight => Screen.height;
+        float Unit => orthographicSize / (Screen.height / 2f);
+        public Vector3 ScreenToWorldPoint(Vector3 p)
+        {
+            var c = transform.position;
+            return new Vector3(c.x + (p.x - Screen.width / 2f) * Unit, c.y + (p.y - Screen.height / 2f) * Unit, c.z + p.z);
+        }
+        public Vector3 WorldToScreenPoint(Vector3 w)
+        {
+            var c = transform.position;
+            return new Vector3((w.x - c.x) / Unit + Screen.width / 2f, (w.y - c.y) / Unit + Screen.height / 2f, w.z - c.z);
+        }
+        public Vector3 ViewportToWorldPoint(Vector3 v) => ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z));
+        public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
+    }
+
+    public struct RaycastHit2D
+    {
+        public Collider2D collider;
+        public Vector2 point, normal;
+        public float distance, fraction;
+        public Transform transform => collider != null ? collider.transform : null;
+        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
+    }
+
+    /// <summary>Queries test enabled colliders on active objects by their bounds.</summary>
+    public static class Physics2D
+    {
+        static IEnumerable<Collider2D> Active() =>
+            EngineLoop.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider2D>()).Where(c => c.enabled).ToList();
+
+        public static int LinecastNonAlloc(Vector2 start, Vector2 end, RaycastHit2D[] results)
+        {
+            var d = end - start;
+            var hits = Active().Select(c => new { c, t = c.Enter(start, d) }).Where(h => h.t >= 0f).OrderBy(h => h.t).Take(results.Length).ToList();
+            for (int i = 0; i < hits.Count; i++)
+                results[i] = new RaycastHit2D { collider = hits[i].c, fraction = hits[i].t, distance = hits[i].t * d.magnitude, point = start + d * hits[i].t };
+            return hits.Count;
+        }
+        public static Collider2D OverlapPoint(Vector2 point) => Active().FirstOrDefault(c => c.OverlapPoint(point));
+        public static Collider2D[] OverlapPointAll(Vector2 point) => Active().Where(c => c.OverlapPoint(point)).ToArray();
+
+        /// <summary>The collider that gets mouse events: nearest to the camera (lowest z), then highest sorting order, then latest created.</summary>
+        internal static Collider2D MouseHit(Vector2 p) => Active().Where(c => c.OverlapPoint(p)).Select((c, i) => new { c, i })
+            .OrderBy(h => h.c.transform.position.z).ThenByDescending(h => h.c.GetComponent<Renderer>()?.sortingOrder ?? 0).ThenByDescending(h => h.i)
+            .Select(h => h.c).FirstOrDefault();
+    }
+
+    public abstract class Collider2D : Behaviour
+    {
+        public Vector2 offset;
+        public bool isTrigger;
+        public abstract Bounds bounds { get; }
+        public bool OverlapPoint(Vector2 p) => Enter(p, Vector2.zero) >= 0f;
+
+        internal float Enter(Vector2 a, Vector2 d)
+        {
+            var b = bounds;
+            float t0 = 0f, t1 = 1f;
+            for (int axis = 0; axis < 2; axis++)
+            {
+                float p = axis == 0 ? a.x : a.y, dd = axis == 0 ? d.x : d.y, mn = axis == 0 ? b.min.x : b.min.y, mx = axis == 0 ? b.max.x : b.max.y;
+                if (Math.Abs(dd) < 1e-9f) { if (p < mn || p > mx) return -1f; continue; }
+                float u0 = (mn - p) / dd, u1 = (mx - p) / dd;
+                t0 = Math.Max(t0, Math.Min(u0, u1)); t1 = Math.Min(t1, Math.Max(u0, u1));
+                if (t0 > t1) return -1f;
+            }
+            return t0;
+        }
+        internal Bounds Box(Vector2 center, Vector2 size)
+        {
+            var s = transform.lossyScale;
+            return new Bounds(transform.TransformPoint(center), new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y)));
+        }
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size = Vector2.one;
+        public override Bounds bounds => Box(offset, size);
+    }
+
+    /// <summary>Without points the shape is the sprite's rectangle (or a unit square).</summary>
+    public class PolygonCollider2D : Collider2D
+    {
+        public Vector2[] points = new Vector2[0];
+        public override Bounds bounds
+        {
+            get
+            {
+                if (points == null || points.Length == 0)
+                {
+                    var sr = GetComponent<SpriteRenderer>();
+                    return sr != null && sr.sprite != null ? Box((Vector2)sr.sprite.bounds.center + offset, sr.sprite.bounds.size) : Box(offset, Vector2.one);
+                }
+                var b = new Bounds(transform.TransformPoint(points[0] + offset), Vector3.zero);
+                foreach (var p in points) b.Encapsulate(transform.TransformPoint(p + offset));
+                return b;
+            }
+        }
+    }
+
+    public class Renderer : Behaviour
+    {
+        public int sortingOrder;
+        public string sortingLayerName = "Default";
+        public Material sharedMaterial;
+        public Material material { get => sharedMaterial ?? (sharedMaterial = new Material((Shader)null)); set => sharedMaterial = value; }
+        public bool isVisible => isActiveAndEnabled;
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+        public bool flipX, flipY;
+        public override Bounds bounds
+        {
+            get
+            {
+                if (sprite == null) return base.bounds;
+                var s = transform.lossyScale; var sb = sprite.bounds;
+                return new Bounds(transform.TransformPoint(sb.center), new Vector3(Math.Abs(sb.size.x * s.x), Math.Abs(sb.size.y * s.y), Math.Abs(sb.size.z * s.z)));
+            }
+        }
+    }
+
+    public class TrailRenderer : Renderer
+    {
+        public float time = 5f, startWidth = 1f, endWidth = 1f;
+        public void Clear() { }
+    }
+
+    /// <summary>Emits nothing; keeps Unity's timing: alive while playing and (looping or within duration + startLifetime, scaled by playbackSpeed).</summary>
+    public class ParticleSystem : Component
+    {
+        [SerializeField] float m_Speed = 1f;
+        public float duration = 5f, startDelay, startLifetime = 5f, startSpeed = 5f, startSize = 1f;
+        public bool loop = true, playOnAwake = true;
+        public Color startColor = Color.white;
+        [NonSerialized] bool playing, paused;
+        [NonSerialized] double elapsed, last;
+
+        void Tick() { if (playing && !paused) elapsed += (Time.timeD - last) * m_Speed; last = Time.timeD; }
+        bool Alive { get { Tick(); return playing && (loop || elapsed < startDelay + duration + startLifetime); } }
+        internal override void Activated() { if (playOnAwake) { playing = true; paused = false; elapsed = 0; last = Time.timeD; } }
+
+        public float playbackSpeed { get => m_Speed; set { Tick(); m_Speed = value; } }
+        public bool isPlaying => Alive && !paused;
+        public bool isPaused => paused;
+        public bool isStopped => !Alive;
+        public int particleCount => 0;
+        public MainModule main => new MainModule(this);
+        public bool IsAlive(bool withChildren = true) => With(withChildren).Any(p => p.Alive);
+        IEnumerable<ParticleSystem> With(bool children) => children ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
+        public void Play(bool withChildren = true) { foreach (var p in With(withChildren)) { p.Tick(); if (!p.Alive) p.elapsed = 0; p.playing = true; p.paused = false; } }
+        public void Stop(bool withChildren = true) { foreach (var p in With(withChildren)) { p.Tick(); p.playing = false; } }
+        public void Pause(bool withChildren = true) { foreach (var p in With(withChildren)) { p.Tick(); p.paused = true; } }
+        public void Clear(bool withChildren = true) { }
+        public void Emit(int count) { }
+
+        public struct MainModule
+        {
+            readonly ParticleSystem ps;
+            internal MainModule(ParticleSystem ps) { this.ps = ps; }
+            public float simulationSpeed { get => ps.playbackSpeed; set => ps.playbackSpeed = value; }
+            public float duration { get => ps.duration; set => ps.duration = value; }
+            public bool loop { get => ps.loop; set => ps.loop = value; }
+        }
+    }
+
+    /// <summary>Records what it is asked in <see cref="calls"/> (not Unity API); plays nothing.</summary>
+    public class Animator : Behaviour
+    {
+        static readonly Dictionary<int, string> names = new Dictionary<int, string>();
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public float speed = 1f;
+        [NonSerialized] public readonly List<string> calls = new List<string>();
+        [NonSerialized] readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        public static int StringToHash(string name)
+        {
+            uint h = 2166136261;
+            foreach (var ch in name) h = (h ^ ch) * 16777619;
+            lock (names) names[(int)h] = name;
+            return (int)h;
+        }
+        static string N(int id) { lock (names) return names.TryGetValue(id, out var n) ? n : id.ToString(); }
+        void Record(string what, string name, object value = null) { calls.Add(what + " " + name + (value != null ? " " + value : "")); if (value != null) values[name] = value; }
+
+        public void SetTrigger(string name) => Record("SetTrigger", name);
+        public void SetTrigger(int id) => SetTrigger(N(id));
+        public void ResetTrigger(string name) => Record("ResetTrigger", name);
+        public void ResetTrigger(int id) => ResetTrigger(N(id));
+        public void SetBool(string name, bool value) => Record("SetBool", name, value);
+        public void SetBool(int id, bool value) => SetBool(N(id), value);
+        public bool GetBool(string name) => values.TryGetValue(name, out var v) && (bool)v;
+        public void SetFloat(string name, float value) => Record("SetFloat", name, value);
+        public void SetInteger(string name, int value) => Record("SetInteger", name, value);
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Record("Play", stateName);
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(N(stateNameHash));
+    }
+
+    /// <summary>Logs what it is asked to play; nothing is heard.</summary>
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f, pitch = 1f;
+        public bool mute, loop, playOnAwake = true;
+        [NonSerialized] bool playing;
+        [NonSerialized] float startedAt;
+
+        public bool isPlaying => playing && (loop || clip == null || clip.length <= 0f || Time.time < startedAt + clip.length);
+        public void Play() { playing = true; startedAt = Time.time; Log("Play", clip); }
+        public void PlayOneShot(AudioClip oneShot) => PlayOneShot(oneShot, 1f);
+        public void PlayOneShot(AudioClip oneShot, float volumeScale) => Log("PlayOneShot", oneShot);
+        public void Stop() { if (playing) Log("Stop", clip); playing = false; }
+        public void Pause() => playing = false;
+        public void UnPause() => playing = true;
+        void Log(string what, AudioClip c) =>
+            Debug.Log(string.Format("AudioSource.{0} {1} on {2}{3}", what, c != null ? c.name : "(none)", name, mute || AudioListener.volume <= 0f ? " (muted)" : ""));
+    }
+
+    public class AudioListener : Behaviour
+    {
+        public static float volume = 1f;
+        public static bool pause;
+    }
+
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode;
+        public Camera worldCamera;
+        public int sortingOrder;
+        public string sortingLayerName = "Default";
+        public float planeDistance = 100f, scaleFactor = 1f;
+        public bool overrideSorting;
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+    }
+
+    public class CanvasRenderer : Component
+    {
+        Color color = Color.white;
+        public void SetAlpha(float alpha) => color.a = alpha;
+        public float GetAlpha() => color.a;
+        public void SetColor(Color c) => color = c;
+        public Color GetColor() => color;
+        public bool cull { get; set; }
+    }
+
+    public interface ICanvasRaycastFilter
+    {
+        bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
+    }
+}
