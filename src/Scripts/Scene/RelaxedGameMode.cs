@@ -73,9 +73,8 @@ namespace Scripts.Scene
 
         public virtual IGameMode Select()
         {
-            ItemCount = SceneLevels.ItemCount;
-            // Takes up to ItemCount random sets; if fewer survive filtering, selectedSets is
-            // shorter than ItemCount and OnSetCompleted never reaches it.
+            // Capped at the sets that survived filtering, so OnSetCompleted can always reach it.
+            ItemCount = Math.Min(SceneLevels.ItemCount, filteredSets.Count);
             selectedSets = filteredSets.Shuffle(random).Take(ItemCount).ToList();
             return this;
         }
@@ -83,7 +82,7 @@ namespace Scripts.Scene
         public virtual void Setup()
         {
             setQueue = new Queue<Set>(selectedSets);
-            // Reports the queued count, which may be below ItemCount.
+            // Reports the queued count.
             messageService.Send<object>("SetItemCount", setQueue.Count);
         }
 

@@ -589,6 +589,10 @@ namespace Scripts.UI
       // Input is re-enabled only according to PlayerData.IsFirstTimeScene. Otherwise it waits for
       // the help or unlock dialogs, whose close handlers enable it.
       SetIsEnabled(PlayerData.IsFirstTimeScene);
+      if (!PlayerData.IsFirstTimeScene)
+      {
+        messageService.Send("ShowSceneHelp");
+      }
     }
 
     private void SetItemCount(object itemCount)
@@ -710,6 +714,7 @@ namespace Scripts.UI
 
       messageService.Send("ShowScore", new FloatingTextInfo { Score = gain, Position = hiddenItem.transform.position });
       UpdateCurrentScore();
+      messageService.Send("ShowMaxFound");
     }
 
     private void OnSpecialItemClicked(SpecialItem1 specialItem)
@@ -861,6 +866,10 @@ namespace Scripts.UI
         SetIsEnabled(false);
         messageService.Send<object>("EnableItems", false);
         messageService.Send("ShowSceneUnlocked");
+      }
+      else
+      {
+        messageService.Send("ShowShieldFound");
       }
     }
 

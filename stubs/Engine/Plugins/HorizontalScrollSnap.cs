@@ -28,8 +28,12 @@ namespace UnityEngine.UI.Extensions
         public void Init()
         {
             scrollRect = GetComponent<ScrollRect>();
-            screens = Math.Max(1, scrollRect.content.childCount);
-            GoTo(CurrentScreen());
+            var content = scrollRect.content;
+            screens = Math.Max(1, content.childCount);
+            // As the real DistributePages: the content spans one view width per page.
+            var width = (scrollRect.viewport != null ? scrollRect.viewport : (RectTransform)transform).rect.width;
+            content.sizeDelta = new Vector2(content.sizeDelta.x + screens * width - content.rect.width, content.sizeDelta.y);
+            GoTo(0);
         }
 
         public int CurrentScreen()

@@ -11,26 +11,21 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> calls = new List<Delegate>();
-        public void RemoveAllListeners() => calls.Clear();
-        public int GetPersistentEventCount() => 0;
     }
 
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in calls.ToArray()) a(arg0); }
     }
 }
@@ -97,20 +92,17 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(CanvasRenderer))]
     public abstract class Graphic : UIBehaviour
     {
-        static Material defaultMaterial;
+        static readonly Material defaultMaterial = new Material((Shader)null) { name = "Default UI Material" };
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] Material m_Material;
         public bool raycastTarget = true;
         [NonSerialized] Coroutine fade;
 
-        public static Material defaultGraphicMaterial => defaultMaterial ?? (defaultMaterial = new Material((Shader)null) { name = "Default UI Material" });
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public virtual Material material { get => m_Material ?? defaultGraphicMaterial; set => m_Material = value; }
+        public virtual Material material { get => m_Material ?? defaultMaterial; set => m_Material = value; }
         public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>();
         public RectTransform rectTransform => (RectTransform)transform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
         public virtual void SetNativeSize() { }
-        public virtual void SetAllDirty() { }
 
         /// <summary>Tweens the CanvasRenderer alpha; set at once when inactive or duration is 0.</summary>
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
@@ -132,34 +124,23 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable = true;
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-        public enum OriginHorizontal { Left, Right }
-        public enum OriginVertical { Bottom, Top }
-        public enum Origin90 { BottomLeft, TopLeft, TopRight, BottomRight }
-        public enum Origin180 { Bottom, Left, Top, Right }
         public enum Origin360 { Bottom, Right, Top, Left }
 
-        [SerializeField] Sprite m_Sprite, m_OverrideSprite;
         [SerializeField] float m_FillAmount = 1f;
+        public Sprite sprite;
         public Type type;
-        public FillMethod fillMethod = FillMethod.Radial360;
         public int fillOrigin;
-        public bool fillClockwise = true, fillCenter = true, preserveAspect;
+        public bool fillClockwise = true, preserveAspect;
 
-        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Sprite overrideSprite { get => m_OverrideSprite ?? m_Sprite; set => m_OverrideSprite = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public override void SetNativeSize()
         {
-            var s = overrideSprite;
+            var s = sprite;
             if (s == null) return;
             rectTransform.anchorMax = rectTransform.anchorMin;
             rectTransform.sizeDelta = s.rect.size;
@@ -169,17 +150,12 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_Text = "";
-        public int fontSize = 14;
-        public TextAnchor alignment;
-        public bool supportRichText = true, resizeTextForBestFit;
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
     }
 
     public class Selectable : UIBehaviour
     {
         [SerializeField] bool m_Interactable = true;
-        public Graphic targetGraphic;
-        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
 
         /// <summary>Interactable and every parent CanvasGroup (up to one ignoring its parents) interactable.</summary>
@@ -208,7 +184,6 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
         [SerializeField] ToggleGroup m_Group;
-        public Graphic graphic;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
         public ToggleGroup group { get => m_Group; set => SetGroup(value, true); }
@@ -225,7 +200,6 @@ namespace UnityEngine.UI
                     m_IsOn = true;
                     m_Group.NotifyToggleOn(this);
                 }
-                if (graphic != null && graphic.canvasRenderer != null) graphic.canvasRenderer.SetAlpha(m_IsOn ? 1f : 0f);
                 onValueChanged.Invoke(m_IsOn);
             }
         }
@@ -251,16 +225,6 @@ namespace UnityEngine.UI
         [NonSerialized] internal readonly List<Toggle> toggles = new List<Toggle>();
         public void NotifyToggleOn(Toggle toggle) { foreach (var t in toggles.ToList()) if (t != toggle) t.isOn = false; }
         public bool AnyTogglesOn() => toggles.Any(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
-        public void RegisterToggle(Toggle toggle) { if (!toggles.Contains(toggle)) toggles.Add(toggle); }
-        public void UnregisterToggle(Toggle toggle) => toggles.Remove(toggle);
-        public void SetAllTogglesOff()
-        {
-            var old = allowSwitchOff;
-            allowSwitchOff = true;
-            foreach (var t in toggles.ToList()) t.isOn = false;
-            allowSwitchOff = old;
-        }
     }
 
     /// <summary>Set minValue/maxValue before value in prefabs: value is clamped to the range.</summary>
@@ -269,14 +233,12 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
         [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
         [SerializeField] bool m_WholeNumbers;
-        public RectTransform fillRect, handleRect;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value); } }
         public float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value); }
-        public float normalizedValue { get => Mathf.InverseLerp(m_MinValue, m_MaxValue, value); set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
         void Set(float input)
         {
             var v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
@@ -290,14 +252,9 @@ namespace UnityEngine.UI
     /// <summary>Normalized positions follow Unity's rule: (view min - content min) / (content size - view size), per axis.</summary>
     public class ScrollRect : UIBehaviour
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
         public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content, viewport;
-        public bool horizontal = true, vertical = true, inertia = true;
-        public MovementType movementType = MovementType.Elastic;
-        public float elasticity = 0.1f, decelerationRate = 0.135f, scrollSensitivity = 1f;
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-        public Vector2 velocity { get; set; }
 
         public Vector2 normalizedPosition
         {
@@ -306,7 +263,6 @@ namespace UnityEngine.UI
         }
         public float horizontalNormalizedPosition { get => GetNormalized(0); set => SetNormalized(value, 0); }
         public float verticalNormalizedPosition { get => GetNormalized(1); set => SetNormalized(value, 1); }
-        public void StopMovement() => velocity = Vector2.zero;
 
         RectTransform View => viewport != null ? viewport : (RectTransform)transform;
         float Axis(Vector3 v, int axis) => axis == 0 ? v.x : v.y;
@@ -340,42 +296,21 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public class SubmitEvent : UnityEvent<string> { }
         public class OnChangeEvent : UnityEvent<string> { }
         [SerializeField] string m_Text = "";
-        public Text textComponent;
-        public Graphic placeholder;
-        public int characterLimit;
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public bool isFocused => false;
         public string text
         {
             get => m_Text;
-            set
-            {
-                value = value ?? "";
-                if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
-                if (m_Text == value) return;
-                m_Text = value;
-                if (textComponent != null) textComponent.text = value;
-                onValueChanged.Invoke(value);
-            }
+            set { value = value ?? ""; if (m_Text == value) return; m_Text = value; onValueChanged.Invoke(value); }
         }
-        public void ActivateInputField() { }
-        public void DeactivateInputField() { }
     }
 
-    public abstract class BaseMeshEffect : UIBehaviour
-    {
-        public Graphic graphic => GetComponent<Graphic>();
-    }
+    public abstract class BaseMeshEffect : UIBehaviour { }
 
     public class Shadow : BaseMeshEffect
     {
-        public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
         public Vector2 effectDistance = new Vector2(1f, -1f);
-        public bool useGraphicAlpha = true;
     }
 
     public class Outline : Shadow { }
@@ -384,6 +319,5 @@ namespace UnityEngine.UI
     {
         public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
         public AspectMode aspectMode;
-        public float aspectRatio = 1f;
     }
 }

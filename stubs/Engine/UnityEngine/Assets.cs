@@ -33,11 +33,9 @@ namespace UnityEngine
             return Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
                 .Select(f => Asset(f, typeof(T)) as T).Where(a => a != null).ToArray();
         }
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest(Load(path, type));
         public static AsyncOperation UnloadUnusedAssets() => new ResourceRequest(null);
-        public static void UnloadAsset(Object assetToUnload) { }
 
         static Object Asset(string file, Type type)
         {
@@ -93,7 +91,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public void Apply() { }
 
         /// <summary>Reads the size from PNG or JPEG data; the pixels are not kept.</summary>
         public bool LoadImage(byte[] data)
@@ -126,7 +123,6 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public float pixelsPerUnit { get; private set; }
-        public Vector2 pivot => Vector2.Scale(pivotN, rect.size);
         public Bounds bounds => new Bounds(new Vector3((0.5f - pivotN.x) * rect.width, (0.5f - pivotN.y) * rect.height) / pixelsPerUnit, (Vector3)rect.size / pixelsPerUnit);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
             new Sprite { texture = texture, rect = rect, pivotN = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
@@ -139,9 +135,6 @@ namespace UnityEngine
             if (wav.Length > 44 && wav[0] == 'R' && wav[1] == 'I') { var rate = BitConverter.ToInt32(wav, 28); if (rate > 0) length = (wav.Length - 44) / (float)rate; }
         }
         public float length { get; }
-        public int frequency => 44100;
-        public int channels => 1;
-        public int samples => (int)(length * frequency);
     }
 
     public class RuntimeAnimatorController : Object { }
@@ -149,24 +142,15 @@ namespace UnityEngine
     public class Shader : Object
     {
         public static Shader Find(string name) => new Shader { name = name };
-        public static int PropertyToID(string name) => Animator.StringToHash(name);
     }
 
     public class Material : Object
     {
-        [NonSerialized] readonly Dictionary<string, object> props = new Dictionary<string, object>();
+        [NonSerialized] readonly Dictionary<string, float> props = new Dictionary<string, float>();
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; props = new Dictionary<string, object>(source.props); }
         public Shader shader { get; set; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => props.TryGetValue("_MainTex", out var t) ? (Texture)t : null; set => props["_MainTex"] = value; }
         public void SetFloat(string name, float value) => props[name] = value;
-        public float GetFloat(string name) => props.TryGetValue(name, out var v) ? (float)v : 0f;
-        public void SetInt(string name, int value) => props[name] = (float)value;
-        public void SetColor(string name, Color value) => props[name] = value;
-        public Color GetColor(string name) => props.TryGetValue(name, out var v) ? (Color)v : Color.white;
-        public void SetTexture(string name, Texture value) => props[name] = value;
-        public bool HasProperty(string name) => props.ContainsKey(name);
+        public float GetFloat(string name) => props.TryGetValue(name, out var v) ? v : 0f;
     }
 
     /// <summary>Not Unity API: builds a prefab (an inactive template GameObject) from the JSON format in PLAN.md.</summary>

@@ -25,14 +25,11 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) { if (obj) EngineLoop.QueueDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (obj) EngineLoop.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target) { }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) =>
-            EngineLoop.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.comps).Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+        public static Object FindObjectOfType(Type type) =>
+            EngineLoop.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.comps).FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
 
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null);
         public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null);
@@ -68,7 +65,6 @@ namespace UnityEngine
         public bool activeSelf => self;
         internal bool ActiveChain => self && (transform.parent == null || transform.parent.gameObject.ActiveChain);
         public bool activeInHierarchy => !template && !destroyed && !building && ActiveChain;
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -106,22 +102,10 @@ namespace UnityEngine
         public T GetComponent<T>() => transform.GetComponent<T>();
         public Component GetComponent(Type type) => transform.GetComponent(type);
         public T[] GetComponents<T>() => transform.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
 
-        public static GameObject Find(string name)
-        {
-            var parts = name.Trim('/').Split('/');
-            return EngineLoop.Live().FirstOrDefault(g => g.activeInHierarchy && Matches(g.transform, parts, parts.Length - 1, name.StartsWith("/")));
-        }
-        static bool Matches(Transform t, string[] parts, int i, bool rooted)
-        {
-            if (t == null || t.name != parts[i]) return false;
-            if (i == 0) return !rooted || t.parent == null;
-            return Matches(t.parent, parts, i - 1, rooted);
-        }
-        public static GameObject FindWithTag(string tag) => EngineLoop.Live().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
+        /// <summary>An active object by name (paths are not supported).</summary>
+        public static GameObject Find(string name) => EngineLoop.Live().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
     }
 
     public class Component : Object
@@ -134,7 +118,6 @@ namespace UnityEngine
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
         public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
 
         IEnumerable<Component> Own() => go.comps.Where(c => !c.destroyed);
         static IEnumerable<Component> Tree(Transform t, bool inactive)
@@ -146,13 +129,7 @@ namespace UnityEngine
         public T GetComponent<T>() => Own().OfType<T>().FirstOrDefault();
         public Component GetComponent(Type type) => Own().FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => Own().OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => Tree(transform, includeInactive).OfType<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(transform, includeInactive).OfType<T>().ToArray();
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent) { var c = t.GetComponent<T>(); if (c != null) return c; }
-            return default(T);
-        }
     }
 
     public class Behaviour : Component
@@ -173,29 +150,13 @@ namespace UnityEngine
                 Debug.LogError(string.Format("Coroutine couldn't be started because the the game object '{0}' is inactive!", name));
                 return null;
             }
-            return Scheduler.Start(this, routine, null);
-        }
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-            var e = (IEnumerator)m.Invoke(this, value == null ? null : new[] { value });
-            var c = StartCoroutine(e);
-            if (c != null) c.method = methodName;
-            return c;
+            return Scheduler.Start(this, routine);
         }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in routines.ToList()) if (c.root == routine) Scheduler.Stop(c); }
         public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) Scheduler.Stop(routine); }
-        public void StopCoroutine(string methodName) { foreach (var c in routines.ToList()) if (c.method == methodName) Scheduler.Stop(c); }
+        /// <summary>As in Unity, stops only coroutines started by name, which this stand-in does not offer: does nothing.</summary>
+        public void StopCoroutine(string methodName) { }
         public void StopAllCoroutines() { foreach (var c in routines.ToList()) Scheduler.Stop(c); }
-
-        public void Invoke(string methodName, float time) => StartCoroutine(InvokeLater(methodName, time));
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
-        }
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component, IEnumerable
@@ -207,26 +168,14 @@ namespace UnityEngine
         Vector3 ls = Vector3.one;
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
-        public Transform root => parentT == null ? this : parentT.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-        public int GetSiblingIndex() => parentT == null ? EngineLoop.Roots().ToList().IndexOf(go) : parentT.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (parentT == null) return;
             var l = parentT.children; l.Remove(this); l.Insert(Mathf.Clamp(index, 0, l.Count), this);
         }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
-        public Transform Find(string n)
-        {
-            var t = this;
-            foreach (var part in n.Split('/')) { t = t.children.FirstOrDefault(c => c.name == part); if (t == null) return null; }
-            return t;
-        }
-        public void DetachChildren() { foreach (var c in children.ToList()) c.SetParent(null); }
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -249,8 +198,6 @@ namespace UnityEngine
         public virtual Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Quaternion rotation
         {
             get => parentT == null ? lr : parentT.rotation * lr;
@@ -273,13 +220,7 @@ namespace UnityEngine
             var v = Quaternion.Inverse(lr) * (p - localPosition);
             return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
         }
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
-        public void Translate(Vector3 t) => position += rotation * t;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Rotate(Vector3 euler) => lr = lr * Quaternion.Euler(euler);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
     }
 
     // Every GameObject's transform is a RectTransform; the anchored position is kept relative to the anchor reference point in the parent rect.
@@ -288,7 +229,6 @@ namespace UnityEngine
         Vector2 ap, sd = new Vector2(100, 100), amin = new Vector2(0.5f, 0.5f), amax = new Vector2(0.5f, 0.5f), pv = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition { get => ap; set => ap = value; }
-        public Vector3 anchoredPosition3D { get => new Vector3(ap.x, ap.y, lp.z); set { ap = value; lp.z = value.z; } }
         public Vector2 sizeDelta { get => sd; set => sd = value; }
         public Vector2 anchorMin { get => amin; set => amin = value; }
         public Vector2 anchorMax { get => amax; set => amax = value; }
@@ -329,12 +269,6 @@ namespace UnityEngine
             get { var p = AnchorRef + ap; return new Vector3(p.x, p.y, lp.z); }
             set { ap = (Vector2)value - AnchorRef; lp.z = value.z; }
         }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var i = (int)axis; var p = ParentRect.size;
-            if (i == 0) sd.x = size - p.x * (amax.x - amin.x); else sd.y = size - p.y * (amax.y - amin.y);
-        }
-        public enum Axis { Horizontal, Vertical }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
@@ -346,13 +280,5 @@ namespace UnityEngine
         public RequireComponent(Type t0, Type t1, Type t2) { m_Type0 = t0; m_Type1 = t1; m_Type2 = t2; }
     }
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 }

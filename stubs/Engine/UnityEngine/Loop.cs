@@ -15,7 +15,6 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<KeyValuePair<Object, double>> doomed = new List<KeyValuePair<Object, double>>();
         static readonly List<Task> tasks = new List<Task>();
-        static GameObject pressed;
 
         public static bool QuitRequested;
         /// <summary>Messages of every Debug.LogError / LogException since the last Reset.</summary>
@@ -23,8 +22,8 @@ namespace UnityEngine
 
         internal static void Register(GameObject g) => objects.Add(g);
         internal static IEnumerable<GameObject> Live() => objects.Where(g => !g.destroyed);
+        /// <summary>The live scene objects in creation order.</summary>
         public static List<GameObject> Objects => Live().ToList();
-        public static List<GameObject> Roots() => Live().Where(g => g.transform.parent == null).ToList();
 
         /// <summary>Clicks the first active, clickable Button or Toggle with that object name (see EventSystem.Click).</summary>
         public static bool Click(string name)
@@ -47,7 +46,7 @@ namespace UnityEngine
             lock (tasks) { pending = tasks.ToArray(); tasks.Clear(); }
             try { Task.WaitAll(pending, TimeSpan.FromSeconds(30)); } catch (AggregateException) { }
             Time.Advance();
-            bool tap = Input.BeginFrame(out bool release);
+            bool tap = Input.BeginFrame();
             for (int i = 0; i < behaviours.Count; i++)
             {
                 var b = behaviours[i];
@@ -55,24 +54,14 @@ namespace UnityEngine
                 b.started = true;
                 if (Lifecycle.Call(b, "Start") is IEnumerator e && b.go.activeInHierarchy) b.StartCoroutine(e);
             }
-            if (release && pressed)
+            var hit = tap && Camera.main ? Physics2D.MouseHit(Camera.main.ScreenToWorldPoint(Input.mousePosition)) : null;
+            if (hit)
+                foreach (var b in hit.GetComponents<MonoBehaviour>()) if (b.enabledState) Lifecycle.Call(b, "OnMouseDown");
+            for (int i = 0, n = behaviours.Count; i < n; i++)
             {
-                SendMouse(pressed, "OnMouseUp");
-                SendMouse(pressed, "OnMouseUpAsButton");
-                pressed = null;
+                var b = behaviours[i];
+                if (!b.destroyed && b.started && b.enabledState) Lifecycle.Call(b, "Update");
             }
-            if (tap)
-            {
-                var hit = Physics2D.MouseHit(Camera.main ? (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition) : (Vector2)Input.mousePosition);
-                pressed = hit ? hit.gameObject : null;
-                if (pressed) SendMouse(pressed, "OnMouseDown");
-            }
-            foreach (var m in new[] { "Update", "LateUpdate" })
-                for (int i = 0, n = behaviours.Count; i < n; i++)
-                {
-                    var b = behaviours[i];
-                    if (!b.destroyed && b.started && b.enabledState) Lifecycle.Call(b, m);
-                }
             Scheduler.Run();
             Scheduler.EndOfFrame();
             foreach (var d in doomed.Where(d => d.Value <= Time.timeD + 1e-6).ToList())
@@ -86,13 +75,7 @@ namespace UnityEngine
             PlayerPrefs.Flush();
         }
 
-        static void SendMouse(GameObject g, string message)
-        {
-            foreach (var b in g.GetComponents<MonoBehaviour>()) if (b.enabledState) Lifecycle.Call(b, message);
-        }
-
         internal static void QueueDestroy(Object o, float t) => doomed.Add(new KeyValuePair<Object, double>(o, Time.timeD + t));
-        internal static void DestroyNow(Object o) => Lifecycle.Kill(o);
 
         internal static void SendToAll(string message)
         {
@@ -106,7 +89,7 @@ namespace UnityEngine
             objects.Clear(); behaviours.Clear(); doomed.Clear(); Errors.Clear();
             lock (tasks) tasks.Clear();
             Scheduler.all.Clear(); Scheduler.endOfFrame.Clear();
-            pressed = null; QuitRequested = false;
+            QuitRequested = false;
             Time.Reset(); Input.Reset(); Screen.Reset(); Resources.cache.Clear(); PlayerPrefs.Reset();
             EventSystems.EventSystem.active = null;
         }
@@ -193,7 +176,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator root;
-        internal string method;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal int frame;
@@ -222,8 +204,6 @@ namespace UnityEngine
     {
         public virtual bool isDone { get; protected set; }
         public virtual float progress { get; protected set; }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     static class Scheduler
@@ -231,9 +211,9 @@ namespace UnityEngine
         internal static readonly List<Coroutine> all = new List<Coroutine>();
         internal static readonly List<Coroutine> endOfFrame = new List<Coroutine>();
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator e, string method)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator e)
         {
-            var c = new Coroutine { owner = owner, root = e, method = method };
+            var c = new Coroutine { owner = owner, root = e };
             c.stack.Push(e);
             owner.routines.Add(c);
             all.Add(c);
@@ -389,79 +369,62 @@ namespace UnityEngine
     public static class Time
     {
         internal const float step = 1f / 30f;
-        internal static double timeD, unscaled;
+        internal static double timeD;
         static int frames;
-        public static float timeScale { get; set; } = 1f;
-        public static float deltaTime => step * timeScale;
+        public static float deltaTime => step;
         public static float unscaledDeltaTime => step;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = step;
         public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaled;
-        public static float realtimeSinceStartup => (float)unscaled;
-        public static float timeSinceLevelLoad => time;
         public static int frameCount => frames;
-        internal static void Advance() { frames++; timeD += (double)step * timeScale; unscaled += step; }
-        internal static void Reset() { frames = 0; timeD = unscaled = 0; timeScale = 1f; }
+        internal static void Advance() { frames++; timeD += step; }
+        internal static void Reset() { frames = 0; timeD = 0; }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position, deltaPosition;
-        public float deltaTime;
-        public int tapCount;
         public TouchPhase phase;
     }
 
     /// <summary>Mouse and keys; a tap is simulated as a mouse click (no touches are reported).</summary>
     public static class Input
     {
-        static bool tapPending, pressPending, releasePending, down, up, held;
+        static bool tapPending, pressPending, releasePending, down, up;
         static Vector2 tapPos;
         static Vector3 pos;
         static HashSet<KeyCode> keysPending = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>();
         internal static bool overUI, pendingOverUI;
 
-        /// <summary>Mouse button 0 goes down for the next frame at screenPos (up the frame after); OnMouseDown goes to the collider under it.</summary>
+        /// <summary>Mouse button 0 is down in the next frame at screenPos (up the frame after); OnMouseDown goes to the collider under it.</summary>
         public static void SimulateTap(Vector2 screenPos) { tapPending = true; tapPos = screenPos; }
-        /// <summary>The key reads as down, up and any-key for the next frame.</summary>
+        /// <summary>The key reads as down, up and any key in the next frame.</summary>
         public static void SimulateKeyDown(KeyCode key) => keysPending.Add(key);
         internal static void SimulateUIPress() { pressPending = true; pendingOverUI = true; }
 
-        internal static bool BeginFrame(out bool release)
+        internal static bool BeginFrame()
         {
-            release = releasePending;
-            up = releasePending; releasePending = false;
-            if (up) held = false;
+            up = releasePending;
             bool tap = tapPending;
             if (tap) pos = tapPos;
-            down = held = tap || pressPending;
-            releasePending = down;
+            down = releasePending = tap || pressPending;
             overUI = pendingOverUI && !tap;
             tapPending = pressPending = pendingOverUI = false;
             var k = keys; keys = keysPending; keysPending = k; keysPending.Clear();
             return tap;
         }
         internal static void EndFrame() { down = up = overUI = false; keys.Clear(); }
-        internal static void Reset() { EndFrame(); tapPending = pressPending = releasePending = held = pendingOverUI = false; keysPending.Clear(); pos = Vector3.zero; }
+        internal static void Reset() { EndFrame(); tapPending = pressPending = releasePending = pendingOverUI = false; keysPending.Clear(); pos = Vector3.zero; }
 
         public static Vector3 mousePosition => pos;
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
-        public static bool GetMouseButton(int button) => button == 0 && held;
+        public static bool GetMouseButton(int button) => button == 0 && down;
         public static bool anyKeyDown => down || keys.Count > 0;
-        public static bool anyKey => held || keys.Count > 0;
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
         public static bool GetKeyUp(KeyCode key) => keys.Contains(key);
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool touchSupported => false;
         public static int touchCount => 0;
-        public static Touch[] touches => new Touch[0];
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static bool multiTouchEnabled { get; set; }
-        public static float GetAxis(string axisName) => 0f;
     }
 }

@@ -18,19 +18,12 @@ namespace UnityEngine
                 return dir;
             }
         }
-        public static string temporaryCachePath { get { var d = Path.Combine(persistentDataPath, "tmp"); Directory.CreateDirectory(d); return d; } }
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static bool isMobilePlatform => true;
         public static string unityVersion => "5.6.0f3";
-        public static string version => "1.0";
         public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         /// <summary>Sends OnApplicationQuit, saves PlayerPrefs and sets EngineLoop.QuitRequested.</summary>
         public static void Quit()
@@ -53,16 +46,10 @@ namespace UnityEngine
             Write(kind, message);
         }
         public static void Log(object message) => Write("log", message);
-        public static void Log(object message, Object context) => Write("log", message);
         public static void LogWarning(object message) => Write("warning", message);
-        public static void LogWarning(object message, Object context) => Write("warning", message);
         public static void LogError(object message) => Error("error", message);
-        public static void LogError(object message, Object context) => Error("error", message);
         public static void LogException(Exception exception) => Error("exception", exception);
-        public static void LogException(Exception exception, Object context) => Error("exception", exception);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
     }
 
     /// <summary>Kept in GAME_DATA_DIR/playerprefs.json, written at the end of a frame after changes and on Save.</summary>
@@ -86,8 +73,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) => Put(key, 's', value);
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Get(key, 's') ?? defaultValue;
-        public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteKey(string key) { dirty |= Data.Remove(key); }
         public static void DeleteAll() { Data.Clear(); dirty = true; }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Data)); dirty = false; }
         internal static void Flush() { if (dirty) Save(); }
@@ -100,7 +85,6 @@ namespace UnityEngine
         public static int width => w;
         public static int height => h;
         public static float dpi => 240f;
-        public static bool fullScreen { get; set; } = true;
         public static void SetResolution(int width, int height, bool fullscreen) { w = width; h = height; }
         internal static void Reset() { w = 1280; h = 720; }
     }
@@ -111,7 +95,6 @@ namespace UnityEngine
         public static string graphicsDeviceVersion => "OpenGL ES 3.0 (stand-in)";
         public static string graphicsDeviceName => "Stand-in GPU";
         public static string deviceModel => "Stand-in Device";
-        public static string deviceUniqueIdentifier => "standin-0000";
         public static string operatingSystem => "Android OS 7.0 / API-24 (stand-in)";
         public static int systemMemorySize => 2048;
     }
@@ -121,12 +104,10 @@ namespace UnityEngine
         public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) => Debug.Log("Handheld.SetActivityIndicatorStyle " + style);
         public static void StartActivityIndicator() => Debug.Log("Handheld.StartActivityIndicator");
         public static void StopActivityIndicator() => Debug.Log("Handheld.StopActivityIndicator");
-        public static void Vibrate() => Debug.Log("Handheld.Vibrate");
     }
 
     public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
     public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
     public enum SystemLanguage
     {
@@ -142,5 +123,4 @@ namespace UnityEngine
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
     }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 }

@@ -9,15 +9,11 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public bool orthographic = true;
-        public float orthographicSize = 5f, fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
-        public Color backgroundColor = Color.black;
-        public int cullingMask = -1;
+        public float orthographicSize = 5f;
 
         public static Camera main => EngineLoop.Live().Where(g => g.activeInHierarchy && g.tag == "MainCamera")
             .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
         public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
         float Unit => orthographicSize / (Screen.height / 2f);
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
@@ -29,15 +25,13 @@ namespace UnityEngine
             var c = transform.position;
             return new Vector3((w.x - c.x) / Unit + Screen.width / 2f, (w.y - c.y) / Unit + Screen.height / 2f, w.z - c.z);
         }
-        public Vector3 ViewportToWorldPoint(Vector3 v) => ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z));
-        public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point, normal;
-        public float distance, fraction;
+        public Vector2 point;
+        public float distance;
         public Transform transform => collider != null ? collider.transform : null;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -53,11 +47,9 @@ namespace UnityEngine
             var d = end - start;
             var hits = Active().Select(c => new { c, t = c.Enter(start, d) }).Where(h => h.t >= 0f).OrderBy(h => h.t).Take(results.Length).ToList();
             for (int i = 0; i < hits.Count; i++)
-                results[i] = new RaycastHit2D { collider = hits[i].c, fraction = hits[i].t, distance = hits[i].t * d.magnitude, point = start + d * hits[i].t };
+                results[i] = new RaycastHit2D { collider = hits[i].c, distance = hits[i].t * d.magnitude, point = start + d * hits[i].t };
             return hits.Count;
         }
-        public static Collider2D OverlapPoint(Vector2 point) => Active().FirstOrDefault(c => c.OverlapPoint(point));
-        public static Collider2D[] OverlapPointAll(Vector2 point) => Active().Where(c => c.OverlapPoint(point)).ToArray();
 
         /// <summary>The collider that gets mouse events: nearest to the camera (lowest z), then highest sorting order, then latest created.</summary>
         internal static Collider2D MouseHit(Vector2 p) => Active().Where(c => c.OverlapPoint(p)).Select((c, i) => new { c, i })
@@ -68,7 +60,6 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public Vector2 offset;
-        public bool isTrigger;
         public abstract Bounds bounds { get; }
         public bool OverlapPoint(Vector2 p) => Enter(p, Vector2.zero) >= 0f;
 
@@ -122,10 +113,6 @@ namespace UnityEngine
     public class Renderer : Behaviour
     {
         public int sortingOrder;
-        public string sortingLayerName = "Default";
-        public Material sharedMaterial;
-        public Material material { get => sharedMaterial ?? (sharedMaterial = new Material((Shader)null)); set => sharedMaterial = value; }
-        public bool isVisible => isActiveAndEnabled;
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
@@ -133,7 +120,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
         public override Bounds bounds
         {
             get
@@ -147,17 +133,15 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer
     {
-        public float time = 5f, startWidth = 1f, endWidth = 1f;
-        public void Clear() { }
+        public float time = 5f;
     }
 
     /// <summary>Emits nothing; keeps Unity's timing: alive while playing and (looping or within duration + startLifetime, scaled by playbackSpeed).</summary>
     public class ParticleSystem : Component
     {
         [SerializeField] float m_Speed = 1f;
-        public float duration = 5f, startDelay, startLifetime = 5f, startSpeed = 5f, startSize = 1f;
+        public float duration = 5f, startDelay, startLifetime = 5f;
         public bool loop = true, playOnAwake = true;
-        public Color startColor = Color.white;
         [NonSerialized] bool playing, paused;
         [NonSerialized] double elapsed, last;
 
@@ -167,26 +151,11 @@ namespace UnityEngine
 
         public float playbackSpeed { get => m_Speed; set { Tick(); m_Speed = value; } }
         public bool isPlaying => Alive && !paused;
-        public bool isPaused => paused;
-        public bool isStopped => !Alive;
-        public int particleCount => 0;
-        public MainModule main => new MainModule(this);
         public bool IsAlive(bool withChildren = true) => With(withChildren).Any(p => p.Alive);
         IEnumerable<ParticleSystem> With(bool children) => children ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
         public void Play(bool withChildren = true) { foreach (var p in With(withChildren)) { p.Tick(); if (!p.Alive) p.elapsed = 0; p.playing = true; p.paused = false; } }
         public void Stop(bool withChildren = true) { foreach (var p in With(withChildren)) { p.Tick(); p.playing = false; } }
         public void Pause(bool withChildren = true) { foreach (var p in With(withChildren)) { p.Tick(); p.paused = true; } }
-        public void Clear(bool withChildren = true) { }
-        public void Emit(int count) { }
-
-        public struct MainModule
-        {
-            readonly ParticleSystem ps;
-            internal MainModule(ParticleSystem ps) { this.ps = ps; }
-            public float simulationSpeed { get => ps.playbackSpeed; set => ps.playbackSpeed = value; }
-            public float duration { get => ps.duration; set => ps.duration = value; }
-            public bool loop { get => ps.loop; set => ps.loop = value; }
-        }
     }
 
     /// <summary>Records what it is asked in <see cref="calls"/> (not Unity API); plays nothing.</summary>
@@ -215,18 +184,15 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => Record("SetBool", name, value);
         public void SetBool(int id, bool value) => SetBool(N(id), value);
         public bool GetBool(string name) => values.TryGetValue(name, out var v) && (bool)v;
-        public void SetFloat(string name, float value) => Record("SetFloat", name, value);
-        public void SetInteger(string name, int value) => Record("SetInteger", name, value);
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Record("Play", stateName);
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(N(stateNameHash));
     }
 
     /// <summary>Logs what it is asked to play; nothing is heard.</summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
-        public bool mute, loop, playOnAwake = true;
+        public float volume = 1f;
+        public bool mute, loop;
         [NonSerialized] bool playing;
         [NonSerialized] float startedAt;
 
@@ -235,28 +201,14 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip oneShot) => PlayOneShot(oneShot, 1f);
         public void PlayOneShot(AudioClip oneShot, float volumeScale) => Log("PlayOneShot", oneShot);
         public void Stop() { if (playing) Log("Stop", clip); playing = false; }
-        public void Pause() => playing = false;
-        public void UnPause() => playing = true;
         void Log(string what, AudioClip c) =>
-            Debug.Log(string.Format("AudioSource.{0} {1} on {2}{3}", what, c != null ? c.name : "(none)", name, mute || AudioListener.volume <= 0f ? " (muted)" : ""));
+            Debug.Log(string.Format("AudioSource.{0} {1} on {2}{3}", what, c != null ? c.name : "(none)", name, mute ? " (muted)" : ""));
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume = 1f;
-        public static bool pause;
-    }
-
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
+    /// <summary>A root object with a Canvas spans the screen (see RectTransform.rect).</summary>
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode;
-        public Camera worldCamera;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
-        public float planeDistance = 100f, scaleFactor = 1f;
-        public bool overrideSorting;
     }
 
     public class CanvasGroup : Behaviour
@@ -267,12 +219,9 @@ namespace UnityEngine
 
     public class CanvasRenderer : Component
     {
-        Color color = Color.white;
-        public void SetAlpha(float alpha) => color.a = alpha;
-        public float GetAlpha() => color.a;
-        public void SetColor(Color c) => color = c;
-        public Color GetColor() => color;
-        public bool cull { get; set; }
+        [NonSerialized] float alpha = 1f;
+        public void SetAlpha(float alpha) => this.alpha = alpha;
+        public float GetAlpha() => alpha;
     }
 
     public interface ICanvasRaycastFilter

@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GameKit.DependencyInjection;
+using GameKit.Services;
+using Scripts.Game;
+using Scripts.IO;
+using Scripts.Scene;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// The rules the jobs rest on: level choice, sets, the download manifest, settings and strings.
+    /// </summary>
+    public class RulesTests
+    {
+        public RulesTests()
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory("rules").FullName);
+            EngineLoop.Reset();
+            IoC.Register<IMessageService>(new MessageService());
+        }
+
+        [Fact]
+        public void LevelIsPickedByModeAndPlayCountAndCycles()
+        {
+            PlayerData.SetGameMode("beach", GameMode.Blitz);
+            PlayerData.Init("beach");
+
+            SceneLevels.LoadLevel("beach", GameMode.Blitz);
+            Assert.Equal(ItemMode.Word, SceneLevels.ItemMode);
+            Assert.Equal(5, SceneLevels.ItemCount);
+            Assert.Equal(120f, SceneLevels.BlitzTime);
+            Assert.Equal(0.25f, SceneLevels.AltTextWeighting);
+            Assert.Equal(0f, SceneLevels.SplitSetsWeighting);
+
+            // The second play takes the silhouette level, which splits every set by default.
+            PlayerData.SetScenePlayedCount(1);
+            SceneLevels.LoadLevel("beach", GameMode.Blitz);
+            Assert.Equal(ItemMode.Silhouette, SceneLevels.ItemMode);
+            Assert.Equal(1f, SceneLevels.SplitSetsWeighting);
+
+            PlayerData.SetScenePlayedCount(2);
+            SceneLevels.LoadLevel("beach", GameMode.Blitz);
+            Assert.Equal(ItemMode.Word, SceneLevels.ItemMode);
+
+            // Reset clears the weightings and time but keeps the item mode and count.
+            SceneLevels.Reset();
+            Assert.Equal(0f, SceneLevels.BlitzTime);
+            Assert.Equal(0f, SceneLevels.AltTextWeighting);
+            Assert.Equal(ItemMode.Word, SceneLevels.ItemMode);
+            Assert.Equal(5, SceneLevels.ItemCount);
+
+            SceneLevels.LoadLevel("beach", GameMode.Unlimited);
+            Assert.Equal(6, SceneLevels.ItemCount);
+            Assert.Equal(0.5f, SceneLevels.SplitSetsWeighting);
+        }
+
+        [Fact]
+        public void SetCountsDownItsTextAsItemsAreFound()
+        {
+            var set = new Set { Id = "key", Items = new List<Item>() };
+            for (var i = 0; i < 3; i++)
+            {
+                var go = new GameObject("key" + i);
+                go.AddComponent<SpriteRenderer>();
+                var item = go.AddComponent<Item>();
+                item.Set = set;
+                set.Items.Add(item);
+            }
+
+            Assert.Equal("key3", set.GetText());
+            Assert.Equal("key3Alt", set.GetAltText());
+            Assert.False(set.IsCompleted);
+
+            set.Items[0].OnMouseDown();
+            Assert.Equal("key2", set.GetText());
+            set.Items[1].OnMouseDown();
+            set.Items[2].OnMouseDown();
+            // The count never drops below one, and the set is then complete.
+            Assert.Equal("key1", set.GetText());
+            Assert.True(set.IsCompleted);
+
+            set.Reset();
+            Assert.Equal("key3", set.GetText());
+            Assert.False(set.Items[0].IsFound);
+
+            var single = new Set { Id = "hat", Items = new List<Item> { set.Items[0] } };
+            Assert.Equal("hat", single.GetText());
+            Assert.Equal("hatAlt", single.GetAltText());
+            Assert.False(new Set().IsCompleted);
+        }
+
+        [Fact]
+        public void ManifestLoadsUpdatesAndSavesItsEntries()
+        {
+            DownloadManifest.LoadFromText("{\"beach\":{\"CRC\":123,\"Version\":4,\"FileSize\":900}}");
+            Assert.Equal(123u, DownloadManifest.GetCRC("beach"));
+            Assert.Equal(4, DownloadManifest.GetVersion("beach"));
+            Assert.Equal(900, DownloadManifest.GetFileSize("beach"));
+            Assert.Equal(0u, DownloadManifest.GetCRC("moon"));
+            Assert.Equal(7, DownloadManifest.GetVersion("moon", 7));
+            Assert.Equal(0, DownloadManifest.GetFileSize("moon"));
+
+            DownloadManifest.UpdateInfo("beach", 5, 10);
+            DownloadManifest.UpdateInfo("moon", 6, 20);
+            Assert.Equal(5, DownloadManifest.GetVersion("beach"));
+            Assert.Equal(1, DownloadManifest.GetVersion("moon"));
+
+            var file = Path.Combine(Application.persistentDataPath, "manifest.json");
+            DownloadManifest.Save(file);
+            DownloadManifest.LoadFromText("{}");
+            DownloadManifest.LoadFromFile(file);
+            Assert.Equal(6u, DownloadManifest.GetCRC("moon"));
+            Assert.Equal(10, DownloadManifest.GetFileSize("beach"));
+
+            // A missing file leaves the manifest empty.
+            DownloadManifest.LoadFromFile(file + ".missing");
+            Assert.Equal(0u, DownloadManifest.GetCRC("moon"));
+            Assert.ThrowsAny<Exception>(() => DownloadManifest.LoadFromText("{"));
+        }
+
+        [Fact]
+        public void SettingsReadShippedValuesAndDefaults()
+        {
+            ConfigData.Load("config");
+            Assert.Equal(100, ConfigData.GetInt("scene.item"));
+            Assert.Equal(0, ConfigData.GetInt("scene.missing"));
+            Assert.Equal(3f, ConfigData.GetFloat("scene.speedbonustime"));
+            Assert.Equal(0f, ConfigData.GetFloat("scene.missing"));
+            Assert.Equal(100L, ConfigData.GetValue<long>("scene.item"));
+            // Whole numbers are stored as long, so asking for an int gives the default.
+            Assert.Equal(0, ConfigData.GetValue<int>("scene.item"));
+            Assert.Throws<IOException>(() => ConfigData.Load("missing"));
+
+            BuildManifest.Load("buildmanifest");
+            Assert.Equal("1.0.0", BuildManifest.Version);
+            Assert.False(string.IsNullOrEmpty(BuildManifest.Revision));
+            Assert.False(string.IsNullOrEmpty(BuildManifest.BuildStartTime));
+            Assert.Throws<IOException>(() => BuildManifest.Load("missing"));
+        }
+
+        [Fact]
+        public void LocaleGivesTextsFormatsAndKeysForMissingOnes()
+        {
+            var locale = new GameObject("UILocale").AddComponent<Scripts.Locale.Locale>();
+            Assert.Equal("@preloader", locale.GetText("@preloader"));
+
+            locale.Load("layout");
+            Assert.Equal("Updating scenes", locale.GetText("@preloader"));
+            Assert.Equal("Waiting for connection... 5s", locale.GetFormatText("@preloader3", 5));
+            Assert.Equal("@nosuchkey", locale.GetText("@nosuchkey"));
+            Assert.False(locale.HasText("@nosuchkey"));
+
+            locale.language = SystemLanguage.French;
+            locale.Load("layout");
+            Assert.NotEqual("Updating scenes", locale.GetText("@preloader"));
+            Assert.True(locale.HasText("@preloader"));
+
+            // A language with no strings file fails instead of keeping the old table.
+            locale.language = SystemLanguage.Portuguese;
+            Assert.Throws<IOException>(() => locale.Load("layout"));
+        }
+    }
+}
