@@ -71,7 +71,7 @@ public static class Program
             }
             foreach (var button in layout.GetComponentsInChildren<Button>())
             {
-                Console.WriteLine("  button {0}{1}{2}", button.name, button.enabled ? "" : " disabled", button.IsInteractable() ? "" : " not-interactable");
+                Console.WriteLine("  button {0}{1}{2}", button.name, button.enabled ? "" : " disabled", UnityEngine.EventSystems.EventSystem.CanClick(button) ? "" : " not-clickable");
             }
         }
     }

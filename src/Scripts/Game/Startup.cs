@@ -22,7 +22,7 @@ namespace Scripts.Game
 
         public void Awake()
         {
-            var server = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:8765";
+            var server = (Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:8765").TrimEnd('/');
 
             IoC.Register<IMessageService>(new MessageService());
             IoC.Register<ILayoutManager>(new LayoutManager());
@@ -30,11 +30,14 @@ namespace Scripts.Game
             ConfigData.Load("config");
             BuildManifest.Load("buildmanifest");
 
-            var camera = Create<Camera>("Main Camera");
-            camera.tag = "MainCamera";
-            camera.orthographic = true;
-            camera.orthographicSize = 8f;
-            camera.transform.position = new Vector3(0f, 0f, -10f);
+            Create<Camera>("Main Camera", camera =>
+            {
+                camera.tag = "MainCamera";
+                camera.orthographic = true;
+                camera.orthographicSize = 8f;
+                camera.transform.position = new Vector3(0f, 0f, -10f);
+                camera.gameObject.AddComponent<Scene.PinchZoom>();
+            });
             Create<Camera>("CameraUI");
             Create<EventSystem>("EventSystem");
             Create<Canvas>("Canvas");
@@ -76,6 +79,7 @@ namespace Scripts.Game
             Create<Audio.MusicPlayer>("MusicPlayer");
             Create<Audio.SfxPlayer>("SfxPlayer");
             Create<Ads.AdsManager>("AdsManager");
+            Create<StartAppBackPlugin>("StartAppBackPlugin");
             Create<Zendesk>("Zendesk", zendesk =>
             {
                 zendesk.userName = "player@example.com";
