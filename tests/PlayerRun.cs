@@ -19,8 +19,7 @@ namespace Tests
         public string Run(string commands)
         {
             var port = FreePort();
-            var dll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "stubs", "Player", "bin",
-                new DirectoryInfo(AppContext.BaseDirectory).Parent.Parent.Name, "net10.0", "Player.dll"));
+            var dll = Path.Combine(AppContext.BaseDirectory, "Player.dll");
             var info = new ProcessStartInfo("dotnet", "\"" + dll + "\"")
             {
                 RedirectStandardInput = true,

@@ -78,6 +78,7 @@ public static class ContentServer
             var body = new byte[length];
             for (var read = 0; read < length;) read += stream.Read(body, read, length - read);
 
+            Console.WriteLine("[server] {0} {1}", request[0], request[1]);
             // Proxy requests carry an absolute URI; only the path counts.
             var path = Regex.Replace(request[1], "^[a-z]+://[^/]+", "").Split('?')[0];
             var (status, type, reply) = Handle(request[0], path, body);

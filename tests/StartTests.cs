@@ -1,0 +1,46 @@
+using System.IO;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Start-up through the game's own start class, in the player.
+    /// </summary>
+    public class StartTests
+    {
+        [Fact]
+        public void StartShowsSplashTitlePreloaderThenTheMapWithItsSceneButtons()
+        {
+            var output = new PlayerRun().Run("wait 1.5; screen; wait 2; screen; wait 1; screen; " + PlayerRun.ToMap + "screen; click exit; wait 1; screen");
+
+            var splash = output.IndexOf("[screen] splash");
+            var title = output.IndexOf("[screen] title");
+            var preloader = output.IndexOf("[screen] preloader");
+            var map = output.IndexOf("[screen] map");
+            Assert.True(splash >= 0 && splash < title && title < preloader && preloader < map, output);
+
+            // The welcome dialog opens over the map on the first start.
+            Assert.Contains("[screen] dialog-welcome", output.Substring(map));
+
+            // One button per entry of scenes.json; the third waits for its unlock.
+            var mapScreen = output.Substring(output.LastIndexOf("[screen] map"));
+            Assert.Matches(@"button scene1\r?\n", mapScreen);
+            Assert.Matches(@"button scene2\r?\n", mapScreen);
+            Assert.Matches(@"button scene3 not-", mapScreen);
+        }
+
+        [Fact]
+        public void PreloaderDownloadsBundlesNotCachedAndSkipsCachedOnes()
+        {
+            var run = new PlayerRun();
+            var first = run.Run(PlayerRun.ToMap);
+            Assert.Matches(@"\[server\] GET \S*/v1/beach\.scene", first);
+            Assert.True(File.Exists(Path.Combine(run.DataDir, "cache", "beach.scene", "1")), first);
+
+            var second = run.Run(PlayerRun.ToMap + "screen; click exit; wait 1; screen");
+            Assert.Contains("manifest.json", second);
+            Assert.DoesNotMatch(@"\[server\] GET \S*\.scene", second);
+            Assert.Contains("[screen] map", second);
+        }
+    }
+}
