@@ -22,11 +22,10 @@ namespace Tests
             // The welcome dialog opens over the map on the first start.
             Assert.Contains("[screen] dialog-welcome", output.Substring(map));
 
-            // One button per entry of scenes.json; the third waits for its unlock.
+            // One button per entry of scenes.json; the first page holds the first two.
             var mapScreen = output.Substring(output.LastIndexOf("[screen] map"));
             Assert.Matches(@"button scene1\r?\n", mapScreen);
             Assert.Matches(@"button scene2\r?\n", mapScreen);
-            Assert.Matches(@"button scene3 not-", mapScreen);
         }
 
         [Fact]

@@ -18,6 +18,7 @@ public static class ContentServer
     private static readonly JArray tickets = new JArray();
     private static byte[] manifest;
     private static int uploads;
+    public static volatile bool Online = true;
 
     public static void Start(int port, string contentDir)
     {
@@ -98,7 +99,7 @@ public static class ContentServer
         if (folder.Success && scene.Success && bundles.ContainsKey(scene.Groups[1].Value))
             return ("200 OK", "application/octet-stream", bundles[scene.Groups[1].Value]);
         if (path == "/online")
-            return ("200 OK", "text/plain", Encoding.ASCII.GetBytes("online"));
+            return ("200 OK", "text/plain", Encoding.ASCII.GetBytes(Online ? "online" : "offline"));
         if (Regex.IsMatch(path, @"^/gallery/max/max\d+\.jpg$"))
             return ("200 OK", "image/png", BlankPng(350, 350));
         if (path == "/api/v2/uploads.json" && method == "POST")

@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: starts the content server and the game, runs frames and feeds
 // input from commands (a file argument or stdin), one a line: wait S, click NAME, tap X Y, key,
-// back, screen; lines starting with # are comments.
+// back, screen, items, cloud KEY VALUE, internet on|off; lines starting with # are comments.
 using System;
 using System.Globalization;
 using System.IO;
@@ -15,6 +15,8 @@ public static class Program
     {
         var port = int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "8765");
         ContentServer.Start(port, Path.Combine(AppContext.BaseDirectory, "content"));
+        var size = (Environment.GetEnvironmentVariable("GAME_SCREEN") ?? "1280x720").Split('x');
+        UnityEngine.Screen.SetResolution(int.Parse(size[0]), int.Parse(size[1]), true);
         new GameObject("Game").AddComponent<Scripts.Game.Startup>();
 
         var input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
@@ -50,8 +52,24 @@ public static class Program
                     Input.SimulateKeyDown(words[0] == "key" ? KeyCode.Space : KeyCode.Escape);
                     EngineLoop.Step();
                     break;
+                case "cloud":
+                    // Stands in for the cloud-save plug-in: a value saved on another device arrives.
+                    if (int.TryParse(words[2], out var number)) PlayerPrefs.SetInt(words[1], number); else PlayerPrefs.SetString(words[1], words[2]);
+                    GameKit.DependencyInjection.IoC.Resolve<GameKit.Services.IMessageService>().Send("Cloud.Update");
+                    EngineLoop.Step();
+                    break;
+                case "internet":
+                    ContentServer.Online = words[1] == "on";
+                    break;
                 case "screen":
                     PrintScreen();
+                    break;
+                case "items":
+                    // The selectable unfound items of the scene: name, world position, set text.
+                    foreach (var item in Scripts.Scene.Scene.Instance.Items.Where(i => i.IsSelectable && !i.IsFound && i.gameObject.activeInHierarchy))
+                    {
+                        Console.WriteLine("[item] {0} {1:0.##} {2:0.##} {3}", item.name, item.transform.position.x, item.transform.position.y, item.Set == null ? "" : item.Set.GetText());
+                    }
                     break;
                 default:
                     Console.WriteLine("unknown command " + words[0]);
@@ -73,6 +91,30 @@ public static class Program
             {
                 Console.WriteLine("  button {0}{1}{2}", button.name, button.enabled ? "" : " disabled", UnityEngine.EventSystems.EventSystem.CanClick(button) ? "" : " not-clickable");
             }
+            foreach (var toggle in layout.GetComponentsInChildren<Toggle>())
+            {
+                Console.WriteLine("  toggle {0} {1}", toggle.name, toggle.isOn ? "on" : "off");
+            }
+            foreach (var image in layout.GetComponentsInChildren<Image>().Where(i => i.enabled && i.type == Image.Type.Filled))
+            {
+                Console.WriteLine("  fill {0} {1:0.##}", image.name, image.fillAmount);
+            }
+            foreach (var image in layout.GetComponentsInChildren<Image>().Where(i => i.sprite != null))
+            {
+                Console.WriteLine("  image {0}: {1}", image.name, image.sprite.name);
+            }
+            foreach (var slider in layout.GetComponentsInChildren<Slider>())
+            {
+                Console.WriteLine("  slider {0} {1:0.##}", slider.name, slider.value);
+            }
+        }
+        // Score popups, and particle effects with the object each sits on.
+        var popups = GameObject.Find("FloatingText").GetComponentsInChildren<Text>().Select(t => t.text.Replace("\n", " "));
+        var effects = new[] { "Scene", "CameraUI" }.SelectMany(name => GameObject.Find(name).GetComponentsInChildren<ParticleSystem>())
+            .Select(p => (p.name + "@" + p.transform.parent.name).Replace("(Clone)", ""));
+        if (popups.Any() || effects.Any())
+        {
+            Console.WriteLine("[screen] popups: {0}\n[screen] effects: {1}", string.Join(" | ", popups), string.Join(" ", effects));
         }
     }
 }

@@ -38,7 +38,10 @@ namespace Scripts.Game
                 camera.transform.position = new Vector3(0f, 0f, -10f);
                 camera.gameObject.AddComponent<Scene.PinchZoom>();
             });
-            Create<Camera>("CameraUI");
+            var particles = Create<Camera>("CameraUI").gameObject.AddComponent<Misc.ParticleManager>();
+            particles.shieldsPrefab = Resources.Load("Particles/shieldfound") as GameObject;
+            particles.starsPrefab = Resources.Load("Particles/stars") as GameObject;
+            particles.unlockPrefab = Resources.Load("Particles/unlock") as GameObject;
             Create<EventSystem>("EventSystem");
             Create<Canvas>("Canvas");
             Create<Canvas>("CanvasUI");
@@ -82,8 +85,8 @@ namespace Scripts.Game
             Create<StartAppBackPlugin>("StartAppBackPlugin");
             Create<Zendesk>("Zendesk", zendesk =>
             {
-                zendesk.userName = "player@example.com";
-                zendesk.apiToken = "local";
+                zendesk.userName = Environment.GetEnvironmentVariable("GAME_ZENDESK_USER") ?? "player@example.com";
+                zendesk.apiToken = Environment.GetEnvironmentVariable("GAME_ZENDESK_TOKEN") ?? "local";
                 zendesk.ticketUrl = server + "/api/v2/tickets.json";
                 zendesk.uploadUrl = server + "/api/v2/uploads.json";
                 zendesk.appName = "Hidden Objects";

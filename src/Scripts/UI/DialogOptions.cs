@@ -123,8 +123,7 @@ namespace Scripts.UI
 				{
 					musicToggle.value = PlayerData.IsMusicOn ? 1 : 0;
 
-					// A listener is added on every open, so after several opens one change runs
-					// the handler several times.
+					musicToggle.onValueChanged.RemoveAllListeners();
 					musicToggle.onValueChanged.AddListener(value => 
 					{
 						bool isOn = Convert.ToBoolean(value);
@@ -139,6 +138,7 @@ namespace Scripts.UI
 				{
 					sfxToggle.value = PlayerData.IsSfxOn ? 1 : 0;
 
+					sfxToggle.onValueChanged.RemoveAllListeners();
 					sfxToggle.onValueChanged.AddListener(value =>
 					{
 						bool isOn = Convert.ToBoolean(value);

@@ -1,4 +1,4 @@
-// Stands in for Unity's Social API: a local player signs in (GAME_SIGNIN_FAIL=1 makes it fail); scores and progress stay in memory.
+// Stands in for Unity's Social API: a local player signs in (GAME_SIGNIN_FAIL=N makes the first N sign-ins fail); scores and progress stay in memory.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
@@ -24,13 +24,14 @@ namespace UnityEngine.SocialPlatforms
     {
         public readonly Dictionary<string, long> scores = new Dictionary<string, long>();
         public readonly Dictionary<string, double> progress = new Dictionary<string, double>();
+        static int failures = int.TryParse(Environment.GetEnvironmentVariable("GAME_SIGNIN_FAIL"), out var n) ? n : 0;
 
         public ILocalUser localUser { get { return this; } }
         public bool authenticated { get; private set; }
 
         public void Authenticate(Action<bool> callback)
         {
-            authenticated = Environment.GetEnvironmentVariable("GAME_SIGNIN_FAIL") != "1";
+            authenticated = failures-- <= 0;
             Log("Authenticate -> {0}", authenticated);
             callback(authenticated);
         }

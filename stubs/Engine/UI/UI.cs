@@ -15,6 +15,7 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> calls = new List<Delegate>();
+        public void RemoveAllListeners() => calls.Clear();
     }
 
     public class UnityEvent : UnityEventBase
@@ -68,7 +69,7 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>
-        /// Not Unity API: clicks the Button or Toggle on target if it can be clicked; mouse button 0 then reads as down
+        /// Not Unity API: clicks the Button, Toggle or Slider (its other end) on target if it can be clicked; mouse button 0 then reads as down
         /// (over UI) in the next frame. Listener exceptions are logged, as Unity's event system does.
         /// </summary>
         public static bool Click(GameObject target)
@@ -80,6 +81,7 @@ namespace UnityEngine.EventSystems
             {
                 if (s is Button b) b.onClick.Invoke();
                 else if (s is Toggle t) t.isOn = !t.isOn;
+                else if (s is Slider sl) sl.value = sl.value > sl.minValue ? sl.minValue : sl.maxValue;
             }
             catch (Exception e) { Debug.LogException(e); }
             return true;

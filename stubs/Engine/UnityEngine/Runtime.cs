@@ -91,8 +91,9 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static int maxTextureSize => 4096;
-        public static string graphicsDeviceVersion => "OpenGL ES 3.0 (stand-in)";
+        static readonly string gpu = Environment.GetEnvironmentVariable("GAME_GPU") ?? "OpenGL ES 3.0";
+        public static int maxTextureSize => gpu.Contains("3.") ? 4096 : 2048;
+        public static string graphicsDeviceVersion => gpu + " (stand-in)";
         public static string graphicsDeviceName => "Stand-in GPU";
         public static string deviceModel => "Stand-in Device";
         public static string operatingSystem => "Android OS 7.0 / API-24 (stand-in)";

@@ -192,8 +192,9 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public bool mute, loop;
-        [NonSerialized] bool playing;
+        public bool loop;
+        [NonSerialized] bool playing, muted;
+        public bool mute { get => muted; set { if (muted != value) { muted = value; Log(value ? "Mute" : "Unmute", clip); } } }
         [NonSerialized] float startedAt;
 
         public bool isPlaying => playing && (loop || clip == null || clip.length <= 0f || Time.time < startedAt + clip.length);

@@ -1,3 +1,4 @@
+// Stand-in for the analytics service the game reports to: each call is logged as "[analytics] ...".
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
