@@ -81,6 +81,8 @@ namespace Tests
             var audio = output.Substring(output.IndexOf("> click sfx"));
             audio = audio.Substring(0, audio.IndexOf("> screen"));
             Assert.Equal(2, Regex.Matches(audio, @"PlayOneShot buttonClick on SfxPlayer \(muted\)").Count);
+            Assert.Single(Regex.Matches(audio, @"Mute \S+ on SfxPlayer"));
+            Assert.Single(Regex.Matches(audio, @"Mute music on MusicPlayer"));
             Assert.Contains("slider music 0", Screen(output, 1));
 
             // Opening credits applies the French page; the map waits behind the dialogs.

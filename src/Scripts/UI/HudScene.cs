@@ -74,7 +74,8 @@ namespace Scripts.UI
       if (Input.GetMouseButtonDown(0) && !IsCompleted && !isMultiTouch)
       {
         // check if the click is a new click
-        if (itemClicked == null || time - itemClicked.ClickedTime > 0.2f)
+        // Abs, as the Blitz clock counts down.
+        if (itemClicked == null || Math.Abs(time - itemClicked.ClickedTime) > 0.2f)
         {
           // don't allow screen clicks when any UI elements are active
           if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject() ||
@@ -389,7 +390,8 @@ namespace Scripts.UI
 
       if (PlayerData.CurrentGameMode == GameMode.Blitz)
       {
-        if (minutes == 0)
+        // Once per shown second, not on every frame of it.
+        if (minutes == 0 && timerLabel.text != string.Format("{0:D2}:{1:D2}", minutes, seconds))
         {
           if (seconds == 30)
           {
@@ -592,6 +594,10 @@ namespace Scripts.UI
       if (!PlayerData.IsFirstTimeScene)
       {
         messageService.Send("ShowSceneHelp");
+      }
+      else
+      {
+        messageService.Send<object>("EnableItems", true);
       }
     }
 
