@@ -100,7 +100,7 @@ namespace Tests
         public void BlitzCountsCombosAndDownToTheFailDialogThenReturnsToTheMap()
         {
             var run = WithPrefs(Prefs + "\"beach.blitz.unlocked\":\"i:1\",\"beach.mode\":\"i:1\"");
-            var output = run.Run(PlayerRun.ToMap + Enter + Pass + "screen; wait 100; screen; wait 30; screen; click return; wait 3; screen");
+            var output = run.Run(PlayerRun.ToMap + Enter + Pass + "screen; wait 92; screen; wait 30; screen; click return; wait 3; screen");
             var screens = Screens(output);
 
             Assert.Contains("Combo x2 <color=yellow>++5</color>", screens[0]);
@@ -169,21 +169,21 @@ namespace Tests
         {
             const string all = "\"beach.specialitems\":\"s:sc_beach_interstate1,sc_beach_interstate2,sc_beach_interstate3,sc_beach_interstate5\","
                 + "\"grandcanyon.specialitems\":\"s:a,b,c,d,e\",\"yellowstone.specialitems\":\"s:a,b,c,d,e\",\"yellowstone.unlocked\":\"i:1\"";
-            const string play = PlayerRun.ToMap + Enter + "tap 0 -1.5; wait 2; click ok; wait 1; " + Complete + "wait 9; click return; wait 4; screen; ";
+            const string play = PlayerRun.ToMap + Enter + "tap 0 -1.5; wait 2; screen; click ok; wait 1; " + Complete + "wait 9; click return; wait 4; screen; ";
 
             var output = WithPrefs(Prefs + all).Run(play + "click continue; wait 2; screen");
             var screens = Screens(output);
-            Assert.Contains("text lbl_data: You found all the shields!", output);
-            Assert.Contains("[screen] finale", screens[0]);
-            Assert.Contains("text lbl_congrats: Congratulations!", screens[0]);
-            Assert.StartsWith("[screen] map", screens[1]);
-            Assert.Contains("image checkmark1: checkmark", screens[1]);
+            Assert.Contains("text lbl_data: You found all the shields!", screens[0]);
+            Assert.Contains("[screen] finale", screens[1]);
+            Assert.Contains("text lbl_congrats: Congratulations!", screens[1]);
+            Assert.StartsWith("[screen] map", screens[2]);
+            Assert.Contains("image checkmark1: checkmark", screens[2]);
 
             output = WithPrefs(Prefs + all).Run(play + "click restart; wait 1; screen; click yes; wait 2; screen");
             screens = Screens(output);
-            Assert.Contains("text lbl_data: All progress will be lost. Are you sure?", screens[1]);
-            Assert.StartsWith("[screen] map", screens[2]);
-            Assert.Contains("text lbl_shieldcount1: 0", screens[2]);
+            Assert.Contains("text lbl_data: All progress will be lost. Are you sure?", screens[2]);
+            Assert.StartsWith("[screen] map", screens[3]);
+            Assert.Contains("text lbl_shieldcount1: 0", screens[3]);
         }
     }
 }
