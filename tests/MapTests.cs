@@ -9,12 +9,10 @@ namespace Tests
     /// </summary>
     public class MapTests
     {
-        /// <summary>The part of the output from the n-th "> screen" on (1-based).</summary>
+        /// <summary>What the n-th "screen" command printed (1-based).</summary>
         private static string Screen(string output, int n)
         {
-            var parts = output.Split("> screen");
-            Assert.True(parts.Length > n, output);
-            return parts[n].Split("\n> ")[0] + "\n";
+            return PlayerRun.Screens(output)[n - 1];
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -18,19 +17,6 @@ namespace Tests
         private const string Complete = Pass + "wait 1.2; " + Pass + "wait 1.2; " + Pass;
         private const string Prefs = "\"firsttime.welcome\":\"i:1\",\"firsttime.scene\":\"i:1\",";
 
-        private static PlayerRun WithPrefs(string prefs)
-        {
-            var run = new PlayerRun();
-            File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), "{" + prefs.TrimEnd(',') + "}");
-            return run;
-        }
-
-        /// <summary>The screen dumps, in order.</summary>
-        private static string[] Screens(string output)
-        {
-            return Regex.Split(output, @"> screen\r?\n").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
-        }
-
         private static int Count(string output, string text)
         {
             return Regex.Matches(output, Regex.Escape(text)).Count;
@@ -40,7 +26,7 @@ namespace Tests
         public void TapsFindItemsScoreWithSpeedBonusAndAMissIsAMiss()
         {
             var output = new PlayerRun().Run(PlayerRun.ToMap + "click exit; wait 1; " + Enter + "click play; wait 1; tap 0 -6; wait 0.3; screen; " + Pass + "wait 0.3; screen");
-            var screens = Screens(output);
+            var screens = PlayerRun.Screens(output);
 
             Assert.Contains("[HudScene] Miss Click", output);
             Assert.Contains("missclick@Scene", screens[0]);
@@ -57,7 +43,7 @@ namespace Tests
         public void HintShowsOnAnItemAndCoolsDownAndTheTipShowsOnTheShield()
         {
             var output = new PlayerRun().Run(PlayerRun.ToMap + "click exit; wait 1; " + Enter + "click play; wait 1; click hint; wait 0.5; screen; wait 10; screen; wait 21; screen");
-            var screens = Screens(output);
+            var screens = PlayerRun.Screens(output);
 
             Assert.Contains("[Scene] OnShowHintItem(", output);
             Assert.Contains("hint@Scene", screens[0]);
@@ -72,10 +58,10 @@ namespace Tests
         [Fact]
         public void ShieldFliesToTheHudThenDialogsShowShieldsMaxAndTheUnlockedScene()
         {
-            var run = WithPrefs(Prefs.Replace("\"firsttime.scene\":\"i:1\",", "") + "\"beach.specialitems\":\"s:sc_beach_interstate1,sc_beach_interstate2,sc_beach_interstate3\"");
+            var run = new PlayerRun(Prefs.Replace("\"firsttime.scene\":\"i:1\",", "") + "\"beach.specialitems\":\"s:sc_beach_interstate1,sc_beach_interstate2,sc_beach_interstate3\"");
             var output = run.Run(PlayerRun.ToMap + Enter + "screen; click play; wait 1; tap 0 -1.5; wait 0.5; screen; wait 1.5; screen; click ok; wait 1; tap 10 -1.5; wait 1; screen; click ok; wait 1; "
                 + Complete + "wait 9; click return; wait 3; " + Enter + "tap 5 -1.5; wait 2; screen");
-            var screens = Screens(output);
+            var screens = PlayerRun.Screens(output);
 
             Assert.Contains("[screen] dialog-scenehelp", screens[0]);
             Assert.Contains("image shield: shield-beach", screens[0]);
@@ -99,9 +85,9 @@ namespace Tests
         [Fact]
         public void BlitzCountsCombosAndDownToTheFailDialogThenReturnsToTheMap()
         {
-            var run = WithPrefs(Prefs + "\"beach.blitz.unlocked\":\"i:1\",\"beach.mode\":\"i:1\"");
+            var run = new PlayerRun(Prefs + "\"beach.blitz.unlocked\":\"i:1\",\"beach.mode\":\"i:1\"");
             var output = run.Run(PlayerRun.ToMap + Enter + Pass + "screen; wait 92; screen; wait 30; screen; click return; wait 3; screen");
-            var screens = Screens(output);
+            var screens = PlayerRun.Screens(output);
 
             Assert.Contains("Combo x2 <color=yellow>++5</color>", screens[0]);
             Assert.Contains("lbl_scene_timer: 01:5", screens[0]);
@@ -118,8 +104,8 @@ namespace Tests
         [Fact]
         public void PauseHidesTheHudResumesAndQuitsToTheMapOnYes()
         {
-            var output = WithPrefs(Prefs).Run(PlayerRun.ToMap + Enter + "click menu; wait 1; screen; click resume; wait 3; screen; click menu; wait 1; click map; wait 1; screen; click yes; wait 3; screen");
-            var screens = Screens(output);
+            var output = new PlayerRun(Prefs).Run(PlayerRun.ToMap + Enter + "click menu; wait 1; screen; click resume; wait 3; screen; click menu; wait 1; click map; wait 1; screen; click yes; wait 3; screen");
+            var screens = PlayerRun.Screens(output);
 
             Assert.Contains("[screen] hud_pause", screens[0]);
             Assert.Contains("button menu not-clickable", screens[0]);
@@ -137,7 +123,7 @@ namespace Tests
             var output = run.Run(PlayerRun.ToMap + "click exit; wait 1; " + Enter + "click play; wait 1; tap 0 -1.5; wait 2; click ok; wait 1; "
                 + Complete + "wait 4; screen; wait 5; screen; click return; wait 3; screen; "
                 + Enter + Pass + "wait 9; screen; click return; wait 3; screen");
-            var screens = Screens(output);
+            var screens = PlayerRun.Screens(output);
 
             Assert.Contains("[screen] dialog-scenecomplete", screens[0]);
             Assert.Contains("text lbl_shieldfound: Shield found!", screens[0]);
@@ -171,16 +157,16 @@ namespace Tests
                 + "\"grandcanyon.specialitems\":\"s:a,b,c,d,e\",\"yellowstone.specialitems\":\"s:a,b,c,d,e\",\"yellowstone.unlocked\":\"i:1\"";
             const string play = PlayerRun.ToMap + Enter + "tap 0 -1.5; wait 2; screen; click ok; wait 1; " + Complete + "wait 9; click return; wait 4; screen; ";
 
-            var output = WithPrefs(Prefs + all).Run(play + "click continue; wait 2; screen");
-            var screens = Screens(output);
+            var output = new PlayerRun(Prefs + all).Run(play + "click continue; wait 2; screen");
+            var screens = PlayerRun.Screens(output);
             Assert.Contains("text lbl_data: You found all the shields!", screens[0]);
             Assert.Contains("[screen] finale", screens[1]);
             Assert.Contains("text lbl_congrats: Congratulations!", screens[1]);
             Assert.StartsWith("[screen] map", screens[2]);
             Assert.Contains("image checkmark1: checkmark", screens[2]);
 
-            output = WithPrefs(Prefs + all).Run(play + "click restart; wait 1; screen; click yes; wait 2; screen");
-            screens = Screens(output);
+            output = new PlayerRun(Prefs + all).Run(play + "click restart; wait 1; screen; click yes; wait 2; screen");
+            screens = PlayerRun.Screens(output);
             Assert.Contains("text lbl_data: All progress will be lost. Are you sure?", screens[2]);
             Assert.StartsWith("[screen] map", screens[3]);
             Assert.Contains("text lbl_shieldcount1: 0", screens[3]);

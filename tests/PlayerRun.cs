@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 
 namespace Tests
 {
@@ -15,6 +17,24 @@ namespace Tests
     {
         public readonly string DataDir = Directory.CreateTempSubdirectory("game").FullName;
         public readonly Dictionary<string, string> Env = new Dictionary<string, string>();
+
+        public PlayerRun()
+        {
+        }
+
+        /// <summary>
+        /// Starts from saved data: prefs are the entries of playerprefs.json, e.g. "\"beach.mode\":\"i:1\"".
+        /// </summary>
+        public PlayerRun(string prefs)
+        {
+            File.WriteAllText(Path.Combine(DataDir, "playerprefs.json"), "{" + prefs.TrimEnd(',') + "}");
+        }
+
+        /// <summary>What each "screen" command printed, in order.</summary>
+        public static string[] Screens(string output)
+        {
+            return Regex.Split(output, @"> screen\r?\n").Skip(1).Select(s => s.Split("\n> ")[0] + "\n").ToArray();
+        }
 
         public string Run(string commands)
         {

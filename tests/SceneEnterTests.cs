@@ -9,17 +9,9 @@ namespace Tests
     {
         private const string Shields = "sc_beach_interstate1,sc_beach_interstate2,sc_beach_interstate3,sc_beach_interstate4,sc_beach_interstate5";
 
-        // What each "screen" command printed, in order.
-        private static string[] Screens(string output)
-        {
-            return output.Split("> screen\n").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
-        }
-
         private static PlayerRun WithPrefs(string prefs)
         {
-            var run = new PlayerRun();
-            File.WriteAllText(Path.Combine(run.DataDir, "playerprefs.json"), "{\"firsttime.welcome\":\"i:1\"," + prefs + "}");
-            return run;
+            return new PlayerRun("\"firsttime.welcome\":\"i:1\"," + prefs);
         }
 
         [Fact]
@@ -29,7 +21,7 @@ namespace Tests
                 "\"beach.blitz.besttime\":\"f:125.7\",\"beach.blitz.bestscore\":\"i:2000\"");
             var output = run.Run(PlayerRun.ToMap + "click scene1; wait 0.8; screen; wait 6; screen; click blitz; wait 0.5; screen; " +
                 "click exit; wait 1; screen; click scene1; wait 6; screen");
-            var screens = Screens(output);
+            var screens = PlayerRun.Screens(output);
 
             Assert.Contains("text lbl_scenename: Beach", screens[0]);
             Assert.Contains("image map_scene: map_beach", screens[0]);
@@ -61,7 +53,7 @@ namespace Tests
             run.Env["GAME_DEBUG"] = "1";
             var output = run.Run(PlayerRun.ToMap + "click exit; wait 1; click clear; internet off; click scene1; wait 2; click play; wait 1; screen; " +
                 "click ok; wait 2.5; internet on; wait 2.5; screen; click play; wait 2; screen; key; wait 2; screen");
-            var screens = Screens(output);
+            var screens = PlayerRun.Screens(output);
 
             Assert.Contains("[screen] dialog-internetconnection", screens[0]);
             var polls = output.Substring(output.IndexOf("> click ok"));
@@ -98,7 +90,7 @@ namespace Tests
             var run = WithPrefs("\"language\":\"i:14\",\"grandcanyon.maxfound\":\"i:1\",\"grandcanyon.specialitems\":\"s:sc_grandcanyon_interstate1\"");
             run.Env["GAME_SCREEN"] = "1920x1080";
             var output = run.Run(PlayerRun.ToMap + "click scene2; wait 2; click play; wait 2; screen; key; wait 3; screen; items");
-            var screens = Screens(output);
+            var screens = PlayerRun.Screens(output);
 
             Assert.Contains("[Locale] fr.grandcanyon", output);
             Assert.Contains("ItemMode Word", output);
