@@ -151,6 +151,13 @@ namespace Tests
             Assert.Contains("text lbl_play: Jouer", enter);
             Assert.Contains("text lbl_scorecount: 1,234", enter);
             Assert.Contains("PlayOneShot buttonClick on SfxPlayer (muted)", output);
+
+            // The language survives a quit with the back key, and the page shown at a quit is saved.
+            output = run.Run(PlayerRun.ToMap + "back");
+            Assert.Contains("Application.Quit", output);
+            output = run.Run(PlayerRun.ToMap + "click options; wait 1; screen; click next; back");
+            Assert.Contains("text lbl_credits: Crédits", Screen(output, 1));
+            Assert.Contains("\"language\":\"i:21\"", File.ReadAllText(Path.Combine(run.DataDir, "playerprefs.json")));
         }
     }
 }

@@ -104,7 +104,8 @@ namespace Tests
         [Fact]
         public void PauseHidesTheHudResumesAndQuitsToTheMapOnYes()
         {
-            var output = new PlayerRun(Prefs).Run(PlayerRun.ToMap + Enter + "click menu; wait 1; screen; click resume; wait 3; screen; click menu; wait 1; click map; wait 1; screen; click yes; wait 3; screen");
+            var output = new PlayerRun(Prefs).Run(PlayerRun.ToMap + Enter + "tap 0 -1.5; wait 2; click ok; wait 1; click menu; wait 1; screen; click resume; wait 3; screen; click menu; wait 1; click map; wait 1; screen; click yes; wait 3; screen; "
+                + Enter + Complete + "wait 9; screen");
             var screens = PlayerRun.Screens(output);
 
             Assert.Contains("[screen] hud_pause", screens[0]);
@@ -114,6 +115,11 @@ namespace Tests
             Assert.Contains("text lbl_data: Leave this scene and return to the map?", screens[2]);
             Assert.StartsWith("[screen] map", screens[3]);
             Assert.DoesNotContain("hud_scene", screens[3]);
+
+            // The shield found in the play that was left does not count in the next play's summary.
+            Assert.DoesNotContain("[exception]", output);
+            Assert.Contains("text lbl_newhighscore: New high score!", screens[4]);
+            Assert.DoesNotContain("lbl_shieldfound", screens[4]);
         }
 
         [Fact]
@@ -141,6 +147,7 @@ namespace Tests
 
             // The second play (silhouettes) completes as the first: each message handled once.
             Assert.Contains("[screen] dialog-scenecomplete", screens[3]);
+            Assert.Contains("text lbl_newbesttime: New best time!", screens[3]);
             Assert.Equal(2, Count(output, "[SceneState] OnSceneComplete()"));
             Assert.Equal(2, Count(output, "[social] ReportScore lb_beach_relaxed"));
             Assert.Equal(Count(output, "[Scene] OnItemClicked"), Count(output, "[HudScene] OnItemClicked"));

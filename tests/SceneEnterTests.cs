@@ -5,6 +5,8 @@ using Xunit;
 
 namespace Tests
 {
+    // With StartTests, which raises beach's bundle version for one run.
+    [Collection("content")]
     public class SceneEnterTests
     {
         private const string Shields = "sc_beach_interstate1,sc_beach_interstate2,sc_beach_interstate3,sc_beach_interstate4,sc_beach_interstate5";
@@ -25,6 +27,8 @@ namespace Tests
 
             Assert.Contains("text lbl_scenename: Beach", screens[0]);
             Assert.Contains("image map_scene: map_beach", screens[0]);
+            Assert.Contains("image blitz_locked: lock", screens[0]);
+            Assert.Contains("image check1_found: shield", screens[0]);
             Assert.Contains("toggle relaxed on", screens[0]);
             Assert.DoesNotContain("toggle blitz", screens[0]);
             Assert.Contains("text lbl_timecount: 01:01", screens[0]);
@@ -89,7 +93,7 @@ namespace Tests
         {
             var run = WithPrefs("\"language\":\"i:14\",\"grandcanyon.maxfound\":\"i:1\",\"grandcanyon.specialitems\":\"s:sc_grandcanyon_interstate1\"");
             run.Env["GAME_SCREEN"] = "1920x1080";
-            var output = run.Run(PlayerRun.ToMap + "click scene2; wait 2; click play; wait 2; screen; key; wait 3; screen; items");
+            var output = run.Run(PlayerRun.ToMap + "items; click scene2; wait 2; click play; wait 2; screen; key; wait 3; screen; items");
             var screens = PlayerRun.Screens(output);
 
             Assert.Contains("[Locale] fr.grandcanyon", output);
@@ -105,6 +109,7 @@ namespace Tests
             Assert.Equal(10, labels.Count);
             Assert.All(labels, text => Assert.Contains(text, new[] { "Mule", "Cactus", "Gourde", "Chapeau", "Corde", "Boussole", "Lézard", "Plume x2" }));
             Assert.DoesNotContain("[screen] listB", screens[1]);
+            Assert.DoesNotContain("[item]", output.Substring(0, output.IndexOf("> click scene2")));
             var items = Regex.Matches(output, @"\[item\] (\w+)").Select(m => m.Groups[1].Value).ToList();
             Assert.Single(items, i => i.StartsWith("sc_"));
             Assert.DoesNotContain("sc_grandcanyon_interstate1", items);

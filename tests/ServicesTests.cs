@@ -63,16 +63,16 @@ namespace Tests
                 "click return; wait 3; screen; back; wait 1; screen");
 
             Assert.Contains("[ads] addBanner AUTOMATIC BOTTOM", output.Substring(0, output.IndexOf("> click exit")));
-            Assert.Contains("> click moregames\n[log] [AdsManager] ShowAd(OFFERWALL)\n[ads] showAd", output);
-            Assert.Contains("> click rateme\n[log] [AdsManager] ShowAd(AUTOMATIC)\n[ads] showAd", output);
+            Assert.Contains("> click moregames\n[log] [AdsManager] ShowAd(OFFERWALL)\n[ads] loadAd OFFERWALL\n[ads] showAd", output);
+            Assert.Contains("> click rateme\n[log] [AdsManager] ShowAd(AUTOMATIC)\n[ads] loadAd AUTOMATIC\n[ads] showAd", output);
             Assert.Contains("> key\n[ads] removeBanner BOTTOM", output);
 
             // Each interstitial's callback takes the player back to the map.
             var complete = output.Substring(output.IndexOf("> click return"));
-            Assert.StartsWith("> click return\n[log] [AdsManager] ShowAd(AUTOMATIC)\n[ads] showAd", complete);
+            Assert.StartsWith("> click return\n[log] [AdsManager] ShowAd(AUTOMATIC)\n[ads] loadAd AUTOMATIC\n[ads] showAd", complete);
             Assert.StartsWith("[screen] map", complete.Substring(complete.IndexOf("> screen") + 9));
             var fail = output.Substring(output.LastIndexOf("> click return"));
-            Assert.StartsWith("> click return\n[log] [AdsManager] ShowAd(FULLPAGE)\n[ads] showAd", fail);
+            Assert.StartsWith("> click return\n[log] [AdsManager] ShowAd(FULLPAGE)\n[ads] loadAd FULLPAGE\n[ads] showAd", fail);
             Assert.StartsWith("[screen] map", fail.Substring(fail.IndexOf("> screen") + 9));
 
             // The ad plugin declines the back key, so the game quits and the rest is not run.

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -6,6 +7,7 @@ namespace Tests
     /// <summary>
     /// Start-up through the game's own start class, in the player.
     /// </summary>
+    [Collection("content")]
     public class StartTests
     {
         [Fact]
@@ -40,6 +42,19 @@ namespace Tests
             Assert.Contains("manifest.json", second);
             Assert.DoesNotMatch(@"\[server\] GET \S*\.scene", second);
             Assert.Contains("[screen] map", second);
+
+            // A newer version in the manifest cleans the cache and fetches the bundle again.
+            var version = Path.Combine(AppContext.BaseDirectory, "content", "beach", "version");
+            File.WriteAllText(version, "2");
+            try
+            {
+                Assert.Matches(@"\[server\] GET \S*/v2/beach\.scene", run.Run(PlayerRun.ToMap));
+            }
+            finally
+            {
+                File.Delete(version);
+            }
+            Assert.True(File.Exists(Path.Combine(run.DataDir, "cache", "beach.scene", "2")));
         }
     }
 }

@@ -28,7 +28,9 @@ public static class ContentServer
             var bytes = Zip(dir);
             var name = Path.GetFileName(dir);
             bundles[name] = bytes;
-            info[name] = new JObject { ["CRC"] = Crc32(bytes), ["Version"] = 1, ["FileSize"] = bytes.Length };
+            // A one-line "version" file beside main.prefab gives the bundle's version; 1 without one.
+            var version = Path.Combine(dir, "version");
+            info[name] = new JObject { ["CRC"] = Crc32(bytes), ["Version"] = File.Exists(version) ? int.Parse(File.ReadAllText(version)) : 1, ["FileSize"] = bytes.Length };
         }
         manifest = Encoding.UTF8.GetBytes(info.ToString());
 

@@ -33,22 +33,16 @@ namespace Scripts.Ads
         }
 
         /// <summary>
-        /// Shows the ad loaded earlier, then loads the next one in the given mode.
+        /// Loads an ad in the given mode and shows it once it has arrived.
         /// </summary>
-        private static void ShowAd(AdMode nextMode, Action onClosed)
+        private static void ShowAd(AdMode mode, Action onClosed)
         {
-            log.Method(nextMode);
+            log.Method(mode);
 
-            var listener = new AdClosedListener(onClosed);
-            if (!StartAppWrapper.showAd(listener))
-            {
-                listener.adHidden();
-            }
-
-            StartAppWrapper.loadAd(nextMode);
+            StartAppWrapper.loadAd(mode, new AdClosedListener(onClosed));
         }
 
-        private class AdClosedListener : AdDisplayListener
+        private class AdClosedListener : AdDisplayListener, AdEventListener
         {
             private Action onClosed;
 
@@ -64,6 +58,14 @@ namespace Scripts.Ads
                 if (action != null)
                 {
                     action();
+                }
+            }
+
+            public void onReceiveAd()
+            {
+                if (!StartAppWrapper.showAd(this))
+                {
+                    adHidden();
                 }
             }
 

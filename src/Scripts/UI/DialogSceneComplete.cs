@@ -57,6 +57,7 @@ namespace Scripts.UI
 
 			messageService.Register("OpenDialogSceneComplete", Open);
 			messageService.Register<SpecialItem1>("OnSpecialItemClicked", OnSpecialItemClicked);
+			messageService.Register("OnSceneDownloaded", delegate() { isSpecialItemFound = false; });
 
 			isSpecialItemFound = false;
 
@@ -92,10 +93,10 @@ namespace Scripts.UI
 			bestTimeLabel = GetText("lbl_besttimecount");
 
 			// A stored best of zero means none yet, so min would keep zero; the branch below then
-			// takes the current time as the first best.
+			// takes the current time as the first best. A time under the stored best is a new best.
+			isNewBestTime = PlayerData.CurrentTime < PlayerData.GetBestTime();
 			PlayerData.SetBestTime(Math.Min(PlayerData.CurrentTime, PlayerData.GetBestTime()));
 
-			isNewBestTime = false;
 
 			float bestTime = PlayerData.GetBestTime();
 

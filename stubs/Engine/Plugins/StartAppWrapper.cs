@@ -1,19 +1,24 @@
-// Stands in for the StartApp ads plug-in: ads show nothing, are logged, and report closed at once.
+// Stands in for the StartApp ads plug-in: ads load at once, show nothing, are logged, and report closed at once.
 using System;
 
 namespace StartApp
 {
-    public enum AdMode { AUTOMATIC, FULLPAGE, OFFERWALL, REWARDED_VIDEO, OVERLAY }
+    public enum AdMode { AUTOMATIC, FULLPAGE, OFFERWALL }
 
-    public enum BannerType { AUTOMATIC, STANDARD, THREED }
+    public enum BannerType { AUTOMATIC }
 
-    public enum BannerPosition { BOTTOM, TOP }
+    public enum BannerPosition { BOTTOM }
 
     public interface AdDisplayListener
     {
         void adHidden();
         void adDisplayed();
         void adClicked();
+    }
+
+    public interface AdEventListener
+    {
+        void onReceiveAd();
     }
 
     public static class StartAppWrapper
@@ -31,6 +36,12 @@ namespace StartApp
         public static void loadAd(AdMode mode)
         {
             Log("loadAd " + mode);
+        }
+
+        public static void loadAd(AdMode mode, AdEventListener listener)
+        {
+            loadAd(mode);
+            listener.onReceiveAd();
         }
 
         public static bool showAd()

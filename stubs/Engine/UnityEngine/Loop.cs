@@ -79,7 +79,7 @@ namespace UnityEngine
 
         internal static void SendToAll(string message)
         {
-            foreach (var b in behaviours.ToList()) if (!b.destroyed && b.awoken) Lifecycle.Call(b, message);
+            foreach (var b in behaviours.ToList()) if (!b.destroyed && b.awoken && b.gameObject.activeInHierarchy) Lifecycle.Call(b, message);
         }
 
         /// <summary>Drops every object and clears engine state so a test starts fresh.</summary>
