@@ -97,6 +97,9 @@ namespace Tests
             Assert.Contains("text lbl_title: Hilfe", help);
             Assert.Contains("text lbl_help1:", help);
             Assert.Contains("text lbl_info: V1.0.0 built", help);
+            Assert.Contains("[helpdesk] contact us", output);
+            Assert.Contains("[helpdesk] knowledge base", output);
+            Assert.DoesNotContain("no clickable", output);
 
             // Reset asks (in Spanish now); no keeps the progress, yes clears it and relocks.
             var ask = Screen(output, 4);

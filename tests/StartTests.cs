@@ -13,7 +13,7 @@ namespace Tests
         [Fact]
         public void StartShowsSplashTitlePreloaderThenTheMapWithItsSceneButtons()
         {
-            var output = new PlayerRun().Run("wait 1.5; screen; wait 2; screen; wait 1; screen; " + PlayerRun.ToMap + "screen; click exit; wait 1; screen");
+            var output = new PlayerRun().Run("wait 1.5; screen; wait 2; screen; wait 1; screen; " + PlayerRun.ToMap + "screen; click exit; wait 1; screen; click scene1; wait 1; screen");
 
             var splash = output.IndexOf("[screen] splash");
             var title = output.IndexOf("[screen] title");
@@ -25,9 +25,14 @@ namespace Tests
             Assert.Contains("[screen] dialog-welcome", output.Substring(map));
 
             // One button per entry of scenes.json; the first page holds the first two.
-            var mapScreen = output.Substring(output.LastIndexOf("[screen] map"));
+            var mapScreen = PlayerRun.Screens(output)[4];
             Assert.Matches(@"button scene1\r?\n", mapScreen);
             Assert.Matches(@"button scene2\r?\n", mapScreen);
+
+            // Balloon help shows once the welcome is closed and closes when a scene is picked.
+            Assert.Contains("[screen] balloonhelp alpha 1\n  text lbl_balloon: Tap a scene to play it.", mapScreen);
+            Assert.Contains("[screen] dialog-sceneenter", PlayerRun.Screens(output)[5]);
+            Assert.DoesNotContain("balloonhelp", PlayerRun.Screens(output)[5]);
         }
 
         [Fact]
@@ -42,6 +47,7 @@ namespace Tests
             Assert.Contains("manifest.json", second);
             Assert.DoesNotMatch(@"\[server\] GET \S*\.scene", second);
             Assert.Contains("[screen] map", second);
+            Assert.DoesNotContain("balloonhelp", second);
 
             // A newer version in the manifest cleans the cache and fetches the bundle again.
             var version = Path.Combine(AppContext.BaseDirectory, "content", "beach", "version");

@@ -18,6 +18,7 @@ public static class Program
         var size = (Environment.GetEnvironmentVariable("GAME_SCREEN") ?? "1280x720").Split('x');
         UnityEngine.Screen.SetResolution(int.Parse(size[0]), int.Parse(size[1]), true);
         new GameObject("Game").AddComponent<Scripts.Game.Startup>();
+        Helpdesk.Register();
 
         var input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
         string line;

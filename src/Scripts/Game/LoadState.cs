@@ -29,6 +29,7 @@ namespace Scripts.Game
         private void LoadUserInterface()
         {
             LoadLayout("map");
+            LoadLayout("balloonhelp");
             LoadLayout("finale");
             LoadLayout("dialog-welcome");
             LoadLayout("dialog-sceneenter");

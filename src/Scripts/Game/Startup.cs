@@ -60,6 +60,7 @@ namespace Scripts.Game
                 checker.expectedResult = "online";
             });
             Create<SocialManager>("SocialManager");
+            Create<BalloonHelpManager>("BalloonHelpManager");
             Create<Scene.Scene>("Scene", scene =>
             {
                 scene.baseUrl = server + "/content";
