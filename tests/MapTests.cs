@@ -82,6 +82,7 @@ namespace Tests
             Assert.Single(Regex.Matches(audio, @"Mute \S+ on SfxPlayer"));
             Assert.Single(Regex.Matches(audio, @"Mute music on MusicPlayer"));
             Assert.Contains("slider music 0", Screen(output, 1));
+            Assert.Contains("[log] AudioSource.Play music on MusicPlayer\n", output);
 
             // Opening credits applies the French page; the map waits behind the dialogs.
             var credits = Screen(output, 2);
@@ -101,7 +102,8 @@ namespace Tests
             Assert.Contains("[helpdesk] knowledge base", output);
             Assert.DoesNotContain("no clickable", output);
 
-            // Reset asks (in Spanish now); no keeps the progress, yes clears it and relocks.
+            // Reset asks (in Spanish now); no keeps the progress, yes clears it and relocks; the map
+            // keeps the language and the options dialog writes its sliders back.
             var ask = Screen(output, 4);
             Assert.Contains("[screen] dialog-confirmation", ask);
             Assert.Contains("text lbl_credits: Créditos", ask);
@@ -116,15 +118,12 @@ namespace Tests
         }
 
         [Fact]
-        public void MapButtonsSendSocialAndAdsMessagesAndOpenTheCart()
+        public void CartOpensFromTheMapAndCloses()
         {
-            var output = new PlayerRun().Run(PlayerRun.ToMap + "click exit; wait 1; click scores; click achievements; click moregames; " +
-                "click cart; wait 1; screen; click exit; wait 1; screen");
+            var output = new PlayerRun().Run(PlayerRun.ToMap + "click exit; wait 1; click cart; wait 1; screen; click exit; wait 1; screen");
 
-            Assert.Contains("ShowLeaderBoard(leaderboard.relaxed)\n[social] ShowLeaderboardUI", output);
+            // A release build has no rate-me button on the map.
             Assert.DoesNotContain("button rateme", output);
-            Assert.Contains("[social] ShowAchievementsUI", output);
-            Assert.Contains("[ads] loadAd OFFERWALL", output);
             var cart = Screen(output, 1);
             Assert.Contains("[screen] dialog-cart", cart);
             Assert.Contains("button cart not-clickable", cart);
@@ -155,11 +154,14 @@ namespace Tests
             Assert.Contains("text lbl_scorecount: 1,234", enter);
             Assert.Contains("PlayOneShot buttonClick on SfxPlayer (muted)", output);
 
-            // The language survives a quit with the back key, and the page shown at a quit is saved.
+            // The language survives a quit with the back key, the sliders unmute, and the page shown
+            // at a quit is saved.
             output = run.Run(PlayerRun.ToMap + "back");
             Assert.Contains("Application.Quit", output);
-            output = run.Run(PlayerRun.ToMap + "click options; wait 1; screen; click next; back");
+            output = run.Run(PlayerRun.ToMap + "click options; wait 1; screen; click music; click sfx; click next; back");
             Assert.Contains("text lbl_credits: Crédits", Screen(output, 1));
+            Assert.Contains("> click music\n[log] AudioSource.Unmute music on MusicPlayer", output);
+            Assert.Contains("> click sfx\n[log] AudioSource.Unmute (none) on SfxPlayer", output);
             Assert.Contains("\"language\":\"i:21\"", File.ReadAllText(Path.Combine(run.DataDir, "playerprefs.json")));
         }
     }

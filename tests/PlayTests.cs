@@ -172,11 +172,14 @@ namespace Tests
             Assert.StartsWith("[screen] map", screens[2]);
             Assert.Contains("image checkmark1: checkmark", screens[2]);
 
-            output = new PlayerRun(Prefs + all).Run(play + "click restart; wait 1; screen; click yes; wait 2; screen");
+            // The restart clears all player data, the muted music too.
+            var run = new PlayerRun(Prefs + "\"music\":\"i:0\"," + all);
+            output = run.Run(play + "click restart; wait 1; screen; click yes; wait 2; screen");
             screens = PlayerRun.Screens(output);
             Assert.Contains("text lbl_data: All progress will be lost. Are you sure?", screens[2]);
             Assert.StartsWith("[screen] map", screens[3]);
             Assert.Contains("text lbl_shieldcount1: 0", screens[3]);
+            Assert.DoesNotContain("\"music\"", File.ReadAllText(Path.Combine(run.DataDir, "playerprefs.json")));
         }
     }
 }

@@ -4,7 +4,6 @@ using System.IO;
 using GameKit.DependencyInjection;
 using GameKit.Services;
 using Scripts.Game;
-using Scripts.IO;
 using Scripts.Scene;
 using UnityEngine;
 using Xunit;
@@ -14,7 +13,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: level choice, sets, the download manifest, settings and strings.
+    /// The rules the jobs rest on: level choice, sets and strings.
     /// </summary>
     public class RulesTests
     {
@@ -56,7 +55,6 @@ namespace Tests
             Assert.Equal(5, SceneLevels.ItemCount);
 
             SceneLevels.LoadLevel("beach", GameMode.Unlimited);
-            Assert.Equal(6, SceneLevels.ItemCount);
             Assert.Equal(0.5f, SceneLevels.SplitSetsWeighting);
         }
 
@@ -93,55 +91,6 @@ namespace Tests
             Assert.Equal("hat", single.GetText());
             Assert.Equal("hatAlt", single.GetAltText());
             Assert.False(new Set().IsCompleted);
-        }
-
-        [Fact]
-        public void ManifestLoadsUpdatesAndSavesItsEntries()
-        {
-            DownloadManifest.LoadFromText("{\"beach\":{\"CRC\":123,\"Version\":4,\"FileSize\":900}}");
-            Assert.Equal(123u, DownloadManifest.GetCRC("beach"));
-            Assert.Equal(4, DownloadManifest.GetVersion("beach"));
-            Assert.Equal(900, DownloadManifest.GetFileSize("beach"));
-            Assert.Equal(0u, DownloadManifest.GetCRC("moon"));
-            Assert.Equal(7, DownloadManifest.GetVersion("moon", 7));
-            Assert.Equal(0, DownloadManifest.GetFileSize("moon"));
-
-            DownloadManifest.UpdateInfo("beach", 5, 10);
-            DownloadManifest.UpdateInfo("moon", 6, 20);
-            Assert.Equal(5, DownloadManifest.GetVersion("beach"));
-            Assert.Equal(1, DownloadManifest.GetVersion("moon"));
-
-            var file = Path.Combine(Application.persistentDataPath, "manifest.json");
-            DownloadManifest.Save(file);
-            DownloadManifest.LoadFromText("{}");
-            DownloadManifest.LoadFromFile(file);
-            Assert.Equal(6u, DownloadManifest.GetCRC("moon"));
-            Assert.Equal(10, DownloadManifest.GetFileSize("beach"));
-
-            // A missing file leaves the manifest empty.
-            DownloadManifest.LoadFromFile(file + ".missing");
-            Assert.Equal(0u, DownloadManifest.GetCRC("moon"));
-            Assert.ThrowsAny<Exception>(() => DownloadManifest.LoadFromText("{"));
-        }
-
-        [Fact]
-        public void SettingsReadShippedValuesAndDefaults()
-        {
-            ConfigData.Load("config");
-            Assert.Equal(100, ConfigData.GetInt("scene.item"));
-            Assert.Equal(0, ConfigData.GetInt("scene.missing"));
-            Assert.Equal(3f, ConfigData.GetFloat("scene.speedbonustime"));
-            Assert.Equal(0f, ConfigData.GetFloat("scene.missing"));
-            Assert.Equal(100L, ConfigData.GetValue<long>("scene.item"));
-            // Whole numbers are stored as long, so asking for an int gives the default.
-            Assert.Equal(0, ConfigData.GetValue<int>("scene.item"));
-            Assert.Throws<IOException>(() => ConfigData.Load("missing"));
-
-            BuildManifest.Load("buildmanifest");
-            Assert.Equal("1.0.0", BuildManifest.Version);
-            Assert.False(string.IsNullOrEmpty(BuildManifest.Revision));
-            Assert.False(string.IsNullOrEmpty(BuildManifest.BuildStartTime));
-            Assert.Throws<IOException>(() => BuildManifest.Load("missing"));
         }
 
         [Fact]

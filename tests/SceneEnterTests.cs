@@ -5,8 +5,6 @@ using Xunit;
 
 namespace Tests
 {
-    // With StartTests, which raises beach's bundle version for one run.
-    [Collection("content")]
     public class SceneEnterTests
     {
         private const string Shields = "sc_beach_interstate1,sc_beach_interstate2,sc_beach_interstate3,sc_beach_interstate4,sc_beach_interstate5";
@@ -86,6 +84,10 @@ namespace Tests
             Assert.Contains("isVersionCached True", play);
             Assert.DoesNotContain("[server]", play);
             Assert.Contains("[screen] hud_scene", play);
+            Assert.Contains("[log] [analytics] event Loading {scene=beach, url=", output);
+            Assert.Contains("[log] [analytics] timing Downloading ", output);
+            Assert.Contains("ms beach Download Complete", output);
+            Assert.Contains("[log] [analytics] event Start Scene {scene=beach, mode=Relaxed}", output);
         }
 
         [Fact]

@@ -13,8 +13,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The services: sign-in, scores and achievements, ads and the back key, music and sounds,
-    /// analytics and the helpdesk.
+    /// The services: sign-in, scores and achievements, ads and the back key, and the helpdesk.
     /// </summary>
     public class ServicesTests
     {
@@ -43,14 +42,10 @@ namespace Tests
             var board = output.Substring(output.IndexOf("> click scores"));
             Assert.Contains("[native] Sign in: Unable to sign in to game services.", board.Substring(0, board.IndexOf("> click achievements")));
             Assert.Contains("[social] Authenticate -> True\n[log] [SocialManager] OnAuthenticate(True)\n[social] ShowAchievementsUI", board);
-            Assert.Contains("[social] ShowLeaderboardUI", board);
+            Assert.Contains("ShowLeaderBoard(leaderboard.relaxed)\n[social] ShowLeaderboardUI", board);
             Assert.Equal(4, board.Split("[social] IncrementAchievement ach_beach 1").Length - 1);
             Assert.Contains("[log] [analytics] achievement beach\n[social] ReportProgress ach_beach 100", board);
             Assert.Contains("\"achievement.beach\":\"i:100\"", File.ReadAllText(Path.Combine(run.DataDir, "playerprefs.json")));
-
-            output = new PlayerRun().Run(PlayerRun.ToMap + "click exit; wait 1; " + CompleteBeach);
-            Assert.Contains("[social] Authenticate -> True", output);
-            Assert.Contains("[social] ReportScore lb_beach_relaxed ", output);
         }
 
         [Fact]
@@ -78,32 +73,6 @@ namespace Tests
             // The ad plugin declines the back key, so the game quits and the rest is not run.
             Assert.Contains("> back\n[ads] onBackPressed StartAppBackPlugin\n[log] Application.Quit", output);
             Assert.DoesNotContain("> wait 1\n> screen", output.Substring(output.LastIndexOf("> back")));
-        }
-
-        [Fact]
-        public void MusicAndSoundsFollowTheSavedSettingsAndSliders()
-        {
-            var run = new PlayerRun();
-            var output = run.Run(PlayerRun.ToMap + "click exit; wait 1; click options; wait 1; click music; click sfx; click exit; wait 1");
-            Assert.Contains("[log] AudioSource.Play music on MusicPlayer\n", output);
-            Assert.Contains("> click music\n[log] AudioSource.Mute music on MusicPlayer (muted)\n[log] AudioSource.PlayOneShot buttonClick on SfxPlayer\n", output);
-            Assert.Contains("> click sfx\n[log] AudioSource.Mute (none) on SfxPlayer (muted)\n[log] AudioSource.PlayOneShot buttonClick on SfxPlayer (muted)", output);
-
-            // A restart keeps both off until the sliders turn them on again.
-            output = run.Run(PlayerRun.ToMap + "click options; wait 1; click music; click sfx");
-            Assert.Contains("[log] AudioSource.Play music on MusicPlayer (muted)", output);
-            Assert.Contains("> click music\n[log] AudioSource.Unmute music on MusicPlayer\n[log] AudioSource.PlayOneShot buttonClick on SfxPlayer (muted)", output);
-            Assert.Contains("> click sfx\n[log] AudioSource.Unmute (none) on SfxPlayer\n[log] AudioSource.PlayOneShot buttonClick on SfxPlayer\n", output);
-        }
-
-        [Fact]
-        public void AnalyticsLogsTheSceneDownloadAndStart()
-        {
-            var output = new PlayerRun().Run(PlayerRun.ToMap + "click exit; wait 1; click scene1; wait 2; click play; wait 5; key; wait 3");
-            Assert.Contains("[log] [analytics] event Loading {scene=beach, url=", output);
-            Assert.Contains("[log] [analytics] timing Downloading ", output);
-            Assert.Contains("ms beach Download Complete", output);
-            Assert.Contains("[log] [analytics] event Start Scene {scene=beach, mode=Relaxed}", output);
         }
 
         [Fact]

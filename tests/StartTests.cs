@@ -7,7 +7,6 @@ namespace Tests
     /// <summary>
     /// Start-up through the game's own start class, in the player.
     /// </summary>
-    [Collection("content")]
     public class StartTests
     {
         [Fact]

@@ -102,25 +102,11 @@ namespace Scripts.Game
         }
 
         /// <summary>
-        /// Clears all progress but keeps the language, music and sound settings and the scene
-        /// download versions.
+        /// Clears all player data.
         /// </summary>
         public static void Reset()
         {
-            var language = Language;
-            var isMusicOn = IsMusicOn;
-            var isSfxOn = IsSfxOn;
-            var versions = MapSceneInfo.Scenes.Values.ToDictionary(scene => scene.Name, scene => GetSceneDownloadVersion(scene.Name));
-
             PlayerPrefs.DeleteAll();
-
-            Language = language;
-            IsMusicOn = isMusicOn;
-            IsSfxOn = isSfxOn;
-            foreach (var pair in versions)
-            {
-                SetSceneDownloadVersion(pair.Key, pair.Value);
-            }
         }
 
         public static DateTime GetDownloadDateTime()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using GameKit.IO;
 using GameKit.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -57,7 +58,8 @@ namespace Scripts.IO
 
         public static string GetUrl(string fileName)
         {
-            return GameKit.IO.DownloadHelper.GetURL(string.Format("{0}/v{1}/{2}.scene", GameKit.MonoBehaviour.MonoBehaviourSingleton<Scripts.Scene.Scene>.Instance.GetUrl(), GetVersion(fileName), fileName));
+            var url = string.Format("{0}/v{1}/{2}.scene", Scene.Scene.Instance.GetUrl(), GetVersion(fileName), fileName);
+            return DownloadHelper.GetURL(url);
         }
 
         public static long GetFileSize(string fileName)

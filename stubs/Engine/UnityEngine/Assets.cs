@@ -153,7 +153,11 @@ namespace UnityEngine
         public float GetFloat(string name) => props.TryGetValue(name, out var v) ? v : 0f;
     }
 
-    /// <summary>Not Unity API: builds a prefab (an inactive template GameObject) from the JSON format in PLAN.md.</summary>
+    /// <summary>
+    /// Not Unity API: builds a prefab (an inactive template GameObject) from JSON. An object has a
+    /// "name", optional "active", "tag", "layer", "children", and "components", each a "type" with
+    /// field values; an object reference is "/path/in/prefab" or a Resources path.
+    /// </summary>
     public static class PrefabLoader
     {
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
