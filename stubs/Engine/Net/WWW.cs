@@ -3,15 +3,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient client = new HttpClient();
-        private readonly CancellationTokenSource cancel = new CancellationTokenSource();
         private volatile bool done;
         private float received;
         private byte[] data;
@@ -20,8 +18,6 @@ namespace UnityEngine
         private Texture2D tex;
 
         public WWW(string url) : this(url, null, null) { }
-
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -85,11 +81,6 @@ namespace UnityEngine
             return www;
         }
 
-        public void Dispose()
-        {
-            cancel.Cancel();
-        }
-
         private void Begin(string url, byte[] postData, Dictionary<string, string> headers, Action onLoaded)
         {
             var task = Task.Run(async () =>
@@ -108,14 +99,14 @@ namespace UnityEngine
                             request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                         }
                     }
-                    using (var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
+                    using (var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead))
                     {
                         var length = response.Content.Headers.ContentLength ?? 0;
-                        var stream = await response.Content.ReadAsStreamAsync(cancel.Token);
+                        var stream = await response.Content.ReadAsStreamAsync();
                         var buffer = new MemoryStream();
                         var chunk = new byte[65536];
                         int n;
-                        while ((n = await stream.ReadAsync(chunk, cancel.Token)) > 0)
+                        while ((n = await stream.ReadAsync(chunk)) > 0)
                         {
                             buffer.Write(chunk, 0, n);
                             received = length > 0 ? Math.Min(1f, (float)buffer.Length / length) : 0f;

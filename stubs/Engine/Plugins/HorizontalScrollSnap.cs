@@ -6,7 +6,6 @@ namespace UnityEngine.UI.Extensions
     [RequireComponent(typeof(ScrollRect))]
     public class HorizontalScrollSnap : MonoBehaviour
     {
-        public GameObject Pagination;
         public GameObject NextButton;
         public GameObject PrevButton;
         private ScrollRect scrollRect;
@@ -59,18 +58,6 @@ namespace UnityEngine.UI.Extensions
         public void ChangeBulletsInfo(int currentScreen)
         {
             shown = currentScreen;
-            if (Pagination == null)
-            {
-                return;
-            }
-            for (var i = 0; i < Pagination.transform.childCount; i++)
-            {
-                var bullet = Pagination.transform.GetChild(i).GetComponent<Toggle>();
-                if (bullet != null)
-                {
-                    bullet.isOn = i == currentScreen;
-                }
-            }
         }
 
         private void Update()

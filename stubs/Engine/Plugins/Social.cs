@@ -1,6 +1,5 @@
-// Stands in for Unity's Social API: a local player signs in (GAME_SIGNIN_FAIL=N makes the first N sign-ins fail); scores and progress stay in memory.
+// Stands in for Unity's Social API: a local player signs in (GAME_SIGNIN_FAIL=N makes the first N sign-ins fail).
 using System;
-using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
@@ -22,8 +21,6 @@ namespace UnityEngine.SocialPlatforms
 
     public class Local : ISocialPlatform, ILocalUser
     {
-        public readonly Dictionary<string, long> scores = new Dictionary<string, long>();
-        public readonly Dictionary<string, double> progress = new Dictionary<string, double>();
         static int failures = int.TryParse(Environment.GetEnvironmentVariable("GAME_SIGNIN_FAIL"), out var n) ? n : 0;
 
         public ILocalUser localUser { get { return this; } }
@@ -39,20 +36,12 @@ namespace UnityEngine.SocialPlatforms
         public void ReportScore(long score, string board, Action<bool> callback)
         {
             Log("ReportScore {0} {1}", board, score);
-            if (authenticated)
-            {
-                scores[board] = score;
-            }
             callback(authenticated);
         }
 
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
             Log("ReportProgress {0} {1}", achievementID, progress);
-            if (authenticated)
-            {
-                this.progress[achievementID] = progress;
-            }
             callback(authenticated);
         }
 

@@ -97,7 +97,6 @@ namespace UnityEngine.UI
         static readonly Material defaultMaterial = new Material((Shader)null) { name = "Default UI Material" };
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] Material m_Material;
-        public bool raycastTarget = true;
         [NonSerialized] Coroutine fade;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
@@ -234,17 +233,14 @@ namespace UnityEngine.UI
     {
         public class SliderEvent : UnityEvent<float> { }
         [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
-        [SerializeField] bool m_WholeNumbers;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value); } }
-        public float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value); }
+        public float value { get => m_Value; set => Set(value); }
         void Set(float input)
         {
             var v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_WholeNumbers) v = Mathf.Round(v);
             if (m_Value == v) return;
             m_Value = v;
             onValueChanged.Invoke(v);
@@ -254,9 +250,7 @@ namespace UnityEngine.UI
     /// <summary>Normalized positions follow Unity's rule: (view min - content min) / (content size - view size), per axis.</summary>
     public class ScrollRect : UIBehaviour
     {
-        public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content, viewport;
-        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
         public Vector2 normalizedPosition
         {
@@ -292,19 +286,16 @@ namespace UnityEngine.UI
             var ap = content.anchoredPosition;
             if (axis == 0) ap.x += delta; else ap.y += delta;
             content.anchoredPosition = ap;
-            onValueChanged.Invoke(normalizedPosition);
         }
     }
 
     public class InputField : Selectable
     {
-        public class OnChangeEvent : UnityEvent<string> { }
         [SerializeField] string m_Text = "";
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public string text
         {
             get => m_Text;
-            set { value = value ?? ""; if (m_Text == value) return; m_Text = value; onValueChanged.Invoke(value); }
+            set { value = value ?? ""; if (m_Text == value) return; m_Text = value; }
         }
     }
 

@@ -14,7 +14,6 @@ namespace UnityEngine
         [NonSerialized] readonly int id = ++nextId;
 
         public virtual string name { get => objName; set => objName = value; }
-        public int GetInstanceID() => id;
         internal Object ShallowCopy() => (Object)MemberwiseClone();
         public override string ToString() => string.Format("{0} ({1})", name, GetType().FullName);
         public override bool Equals(object o) => ReferenceEquals(this, o) || (o == null && destroyed);
@@ -196,7 +195,6 @@ namespace UnityEngine
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
         public virtual Vector3 localPosition { get => lp; set => lp = value; }
-        public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
         public Quaternion rotation
         {

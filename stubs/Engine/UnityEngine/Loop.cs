@@ -390,38 +390,35 @@ namespace UnityEngine
     /// <summary>Mouse and keys; a tap is simulated as a mouse click (no touches are reported).</summary>
     public static class Input
     {
-        static bool tapPending, pressPending, releasePending, down, up;
+        static bool tapPending, pressPending, down;
         static Vector2 tapPos;
         static Vector3 pos;
         static HashSet<KeyCode> keysPending = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>();
         internal static bool overUI, pendingOverUI;
 
-        /// <summary>Mouse button 0 is down in the next frame at screenPos (up the frame after); OnMouseDown goes to the collider under it.</summary>
+        /// <summary>Mouse button 0 is down in the next frame at screenPos; OnMouseDown goes to the collider under it.</summary>
         public static void SimulateTap(Vector2 screenPos) { tapPending = true; tapPos = screenPos; }
-        /// <summary>The key reads as down, up and any key in the next frame.</summary>
+        /// <summary>The key reads as up and any key in the next frame.</summary>
         public static void SimulateKeyDown(KeyCode key) => keysPending.Add(key);
         internal static void SimulateUIPress() { pressPending = true; pendingOverUI = true; }
 
         internal static bool BeginFrame()
         {
-            up = releasePending;
             bool tap = tapPending;
             if (tap) pos = tapPos;
-            down = releasePending = tap || pressPending;
+            down = tap || pressPending;
             overUI = pendingOverUI && !tap;
             tapPending = pressPending = pendingOverUI = false;
             var k = keys; keys = keysPending; keysPending = k; keysPending.Clear();
             return tap;
         }
-        internal static void EndFrame() { down = up = overUI = false; keys.Clear(); }
-        internal static void Reset() { EndFrame(); tapPending = pressPending = releasePending = pendingOverUI = false; keysPending.Clear(); pos = Vector3.zero; }
+        internal static void EndFrame() { down = overUI = false; keys.Clear(); }
+        internal static void Reset() { EndFrame(); tapPending = pressPending = pendingOverUI = false; keysPending.Clear(); pos = Vector3.zero; }
 
         public static Vector3 mousePosition => pos;
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
-        public static bool GetMouseButtonUp(int button) => button == 0 && up;
         public static bool GetMouseButton(int button) => button == 0 && down;
         public static bool anyKeyDown => down || keys.Count > 0;
-        public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
         public static bool GetKeyUp(KeyCode key) => keys.Contains(key);
         public static bool touchSupported => false;
         public static int touchCount => 0;

@@ -49,7 +49,6 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write("warning", message);
         public static void LogError(object message) => Error("error", message);
         public static void LogException(Exception exception) => Error("exception", exception);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
     }
 
     /// <summary>Kept in GAME_DATA_DIR/playerprefs.json, written at the end of a frame after changes and on Save.</summary>
@@ -84,7 +83,6 @@ namespace UnityEngine
         static int w = 1280, h = 720;
         public static int width => w;
         public static int height => h;
-        public static float dpi => 240f;
         public static void SetResolution(int width, int height, bool fullscreen) { w = width; h = height; }
         internal static void Reset() { w = 1280; h = 720; }
     }
@@ -108,8 +106,8 @@ namespace UnityEngine
     }
 
     public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
-    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+    public enum ThreadPriority { Low = 0 }
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
     public enum SystemLanguage
     {
         Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French,
@@ -119,9 +117,6 @@ namespace UnityEngine
     }
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
+        Escape = 27, Space = 32
     }
 }

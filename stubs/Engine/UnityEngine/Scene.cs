@@ -142,66 +142,45 @@ namespace UnityEngine
         [SerializeField] float m_Speed = 1f;
         public float duration = 5f, startDelay, startLifetime = 5f;
         public bool loop = true, playOnAwake = true;
-        [NonSerialized] bool playing, paused;
+        [NonSerialized] bool playing;
         [NonSerialized] double elapsed, last;
 
-        void Tick() { if (playing && !paused) elapsed += (Time.timeD - last) * m_Speed; last = Time.timeD; }
+        void Tick() { if (playing) elapsed += (Time.timeD - last) * m_Speed; last = Time.timeD; }
         bool Alive { get { Tick(); return playing && (loop || elapsed < startDelay + duration + startLifetime); } }
-        internal override void Activated() { if (playOnAwake) { playing = true; paused = false; elapsed = 0; last = Time.timeD; } }
+        internal override void Activated() { if (playOnAwake) { playing = true; elapsed = 0; last = Time.timeD; } }
 
         public float playbackSpeed { get => m_Speed; set { Tick(); m_Speed = value; } }
-        public bool isPlaying => Alive && !paused;
         public bool IsAlive(bool withChildren = true) => With(withChildren).Any(p => p.Alive);
         IEnumerable<ParticleSystem> With(bool children) => children ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
-        public void Play(bool withChildren = true) { foreach (var p in With(withChildren)) { p.Tick(); if (!p.Alive) p.elapsed = 0; p.playing = true; p.paused = false; } }
-        public void Stop(bool withChildren = true) { foreach (var p in With(withChildren)) { p.Tick(); p.playing = false; } }
-        public void Pause(bool withChildren = true) { foreach (var p in With(withChildren)) { p.Tick(); p.paused = true; } }
     }
 
-    /// <summary>Records what it is asked in <see cref="calls"/> (not Unity API); plays nothing.</summary>
+    /// <summary>Plays nothing.</summary>
     public class Animator : Behaviour
     {
-        static readonly Dictionary<int, string> names = new Dictionary<int, string>();
         public RuntimeAnimatorController runtimeAnimatorController;
-        public float speed = 1f;
-        [NonSerialized] public readonly List<string> calls = new List<string>();
-        [NonSerialized] readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         public static int StringToHash(string name)
         {
             uint h = 2166136261;
             foreach (var ch in name) h = (h ^ ch) * 16777619;
-            lock (names) names[(int)h] = name;
             return (int)h;
         }
-        static string N(int id) { lock (names) return names.TryGetValue(id, out var n) ? n : id.ToString(); }
-        void Record(string what, string name, object value = null) { calls.Add(what + " " + name + (value != null ? " " + value : "")); if (value != null) values[name] = value; }
 
-        public void SetTrigger(string name) => Record("SetTrigger", name);
-        public void SetTrigger(int id) => SetTrigger(N(id));
-        public void ResetTrigger(string name) => Record("ResetTrigger", name);
-        public void ResetTrigger(int id) => ResetTrigger(N(id));
-        public void SetBool(string name, bool value) => Record("SetBool", name, value);
-        public void SetBool(int id, bool value) => SetBool(N(id), value);
-        public bool GetBool(string name) => values.TryGetValue(name, out var v) && (bool)v;
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Record("Play", stateName);
+        public void SetTrigger(int id) { }
+        public void ResetTrigger(int id) { }
     }
 
     /// <summary>Logs what it is asked to play; nothing is heard.</summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
         public bool loop;
-        [NonSerialized] bool playing, muted;
+        [NonSerialized] bool muted;
         public bool mute { get => muted; set { if (muted != value) { muted = value; Log(value ? "Mute" : "Unmute", clip); } } }
-        [NonSerialized] float startedAt;
 
-        public bool isPlaying => playing && (loop || clip == null || clip.length <= 0f || Time.time < startedAt + clip.length);
-        public void Play() { playing = true; startedAt = Time.time; Log("Play", clip); }
+        public void Play() { Log("Play", clip); }
         public void PlayOneShot(AudioClip oneShot) => PlayOneShot(oneShot, 1f);
         public void PlayOneShot(AudioClip oneShot, float volumeScale) => Log("PlayOneShot", oneShot);
-        public void Stop() { if (playing) Log("Stop", clip); playing = false; }
         void Log(string what, AudioClip c) =>
             Debug.Log(string.Format("AudioSource.{0} {1} on {2}{3}", what, c != null ? c.name : "(none)", name, mute ? " (muted)" : ""));
     }
