@@ -52,7 +52,7 @@ namespace UnityEngine
                     var tex = (Texture2D)Cached(file, () => { var t = new Texture2D(2, 2); t.LoadImage(File.ReadAllBytes(file)); return t; });
                     a = type == typeof(Sprite) ? Cached(file + "|sprite", () => Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f))) : tex;
                     break;
-                case ".wav": case ".mp3": case ".ogg": a = Cached(file, () => new AudioClip(File.ReadAllBytes(file))); break;
+                case ".wav": case ".mp3": case ".ogg": a = Cached(file, () => new AudioClip()); break;
                 case ".controller": a = Cached(file, () => new RuntimeAnimatorController()); break;
                 case ".mat": a = Cached(file, () => new Material((Shader)null)); break;
                 default: a = Cached(file, () => new TextAsset(File.ReadAllBytes(file))); break;
@@ -128,14 +128,7 @@ namespace UnityEngine
             new Sprite { texture = texture, rect = rect, pivotN = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
     }
 
-    public sealed class AudioClip : Object
-    {
-        internal AudioClip(byte[] wav)
-        {
-            if (wav.Length > 44 && wav[0] == 'R' && wav[1] == 'I') { var rate = BitConverter.ToInt32(wav, 28); if (rate > 0) length = (wav.Length - 44) / (float)rate; }
-        }
-        public float length { get; }
-    }
+    public sealed class AudioClip : Object { }
 
     public class RuntimeAnimatorController : Object { }
 

@@ -30,10 +30,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
-        public float distance;
-        public Transform transform => collider != null ? collider.transform : null;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     /// <summary>Queries test enabled colliders on active objects by their bounds.</summary>
@@ -47,7 +43,7 @@ namespace UnityEngine
             var d = end - start;
             var hits = Active().Select(c => new { c, t = c.Enter(start, d) }).Where(h => h.t >= 0f).OrderBy(h => h.t).Take(results.Length).ToList();
             for (int i = 0; i < hits.Count; i++)
-                results[i] = new RaycastHit2D { collider = hits[i].c, distance = hits[i].t * d.magnitude, point = start + d * hits[i].t };
+                results[i] = new RaycastHit2D { collider = hits[i].c };
             return hits.Count;
         }
 
