@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.IO.Hashing;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -30,7 +31,7 @@ public static class ContentServer
             bundles[name] = bytes;
             // A one-line "version" file beside main.prefab gives the bundle's version; 1 without one.
             var version = Path.Combine(dir, "version");
-            info[name] = new JObject { ["CRC"] = Crc32(bytes), ["Version"] = File.Exists(version) ? int.Parse(File.ReadAllText(version)) : 1, ["FileSize"] = bytes.Length };
+            info[name] = new JObject { ["CRC"] = Crc32.HashToUInt32(bytes), ["Version"] = File.Exists(version) ? int.Parse(File.ReadAllText(version)) : 1, ["FileSize"] = bytes.Length };
         }
         manifest = Encoding.UTF8.GetBytes(info.ToString());
 
@@ -144,22 +145,11 @@ public static class ContentServer
         var typed = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
         png.Write(BigEndian(data.Length));
         png.Write(typed);
-        png.Write(BigEndian((int)Crc32(typed)));
+        png.Write(BigEndian((int)Crc32.HashToUInt32(typed)));
     }
 
     private static byte[] BigEndian(int value)
     {
         return new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
-    }
-
-    public static uint Crc32(byte[] bytes)
-    {
-        var crc = 0xFFFFFFFFu;
-        foreach (var b in bytes)
-        {
-            crc ^= b;
-            for (var k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
-        }
-        return ~crc;
     }
 }

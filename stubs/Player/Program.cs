@@ -67,7 +67,7 @@ public static class Program
                     break;
                 case "items":
                     // The selectable unfound items of the scene (none outside one): name, world position, set text.
-                    foreach (var item in Scripts.Scene.Scene.Instance.GetComponentsInChildren<Scripts.Scene.Item>().Where(i => i.IsSelectable && !i.IsFound && i.gameObject.activeInHierarchy))
+                    foreach (var item in Scripts.Scene.Scene.Instance.GetComponentsInChildren<Scripts.Scene.Item>().Where(i => i.IsSelectable && !i.IsFound))
                     {
                         Console.WriteLine("[item] {0} {1:0.##} {2:0.##} {3}", item.name, item.transform.position.x, item.transform.position.y, item.Set == null ? "" : item.Set.GetText());
                     }

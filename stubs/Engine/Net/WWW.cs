@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Hashing;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -69,7 +70,7 @@ namespace UnityEngine
             }
             www.Begin(url, null, null, () =>
             {
-                var got = Crc32(www.data);
+                var got = Crc32.HashToUInt32(www.data);
                 if (crc != 0 && got != crc)
                 {
                     www.err = string.Format("CRC Mismatch. Provided {0}, calculated {1} from data. Will not load AssetBundle '{2}'", crc, got, url);
@@ -129,20 +130,6 @@ namespace UnityEngine
                 done = true;
             });
             EngineLoop.Track(task);
-        }
-
-        internal static uint Crc32(byte[] bytes)
-        {
-            var crc = 0xFFFFFFFFu;
-            foreach (var b in bytes)
-            {
-                crc ^= b;
-                for (var k = 0; k < 8; k++)
-                {
-                    crc = (crc >> 1) ^ (0xEDB88320u & (uint)-(int)(crc & 1));
-                }
-            }
-            return ~crc;
         }
     }
 }
