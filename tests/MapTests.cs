@@ -73,7 +73,7 @@ namespace Tests
                 "click options; wait 1; click exit; wait 1; click options; wait 1; click sfx; click music; screen; " +
                 "click next; click credits; wait 1; screen; click exit; wait 1; " +
                 "click next; click next; click help; wait 1; screen; click contact; click knowledgebase; click exit; wait 1; " +
-                "click next; click reset; wait 1; screen; click no; wait 1; screen; click reset; wait 1; click yes; wait 1; click exit; wait 1; screen; click options; wait 1; screen");
+                "click next; click reset; wait 1; screen; click no; wait 1; screen; click reset; wait 1; click yes; wait 1; click exit; wait 1; screen; cloud music 1; click options; wait 1; screen");
 
             // One slider change acts once although the dialog was opened twice.
             var audio = output.Substring(output.IndexOf("> click sfx"));
@@ -115,6 +115,9 @@ namespace Tests
             var kept = Screen(output, 7);
             Assert.Contains("text lbl_credits: Créditos", kept);
             Assert.Contains("slider sfx 0", kept);
+            // Music turned on elsewhere moves the slider on opening, without the handler of an earlier opening.
+            Assert.Contains("slider music 1", kept);
+            Assert.DoesNotContain("Unmute music", output.Substring(output.LastIndexOf("> click options")));
         }
 
         [Fact]

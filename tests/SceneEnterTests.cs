@@ -73,6 +73,11 @@ namespace Tests
 
             Assert.DoesNotContain("[screen] loader", screens[3]);
             Assert.Contains("[screen] hud_scene", screens[3]);
+
+            // A download that fails stops the activity indicator.
+            output = run.Run(PlayerRun.ToMap + "click clear; click scene1; wait 2; click play; wait 0.2; internet off; wait 3");
+            Assert.Contains("503 Service Unavailable", output);
+            Assert.Contains("Handheld.StopActivityIndicator", output.Substring(output.IndexOf("> internet off")));
         }
 
         [Fact]

@@ -48,6 +48,15 @@ namespace Tests
             Assert.Contains("[screen] map", second);
             Assert.DoesNotContain("balloonhelp", second);
 
+            // Offline, the start goes on to the map and keeps the cache.
+            Assert.Contains("[screen] map", run.Run("internet off; " + PlayerRun.ToMap + "screen"));
+            Assert.True(File.Exists(Path.Combine(run.DataDir, "cache", "beach.scene", "1")));
+
+            // Bundles that fail while the check finds no connection show the wait for it.
+            var waiting = PlayerRun.Screens(new PlayerRun().Run("wait 4.4; internet off; wait 1.5; screen"))[0];
+            Assert.Contains("text connection: No internet connection", waiting);
+            Assert.Contains("text wait: Waiting for connection...", waiting);
+
             // A newer version in the manifest cleans the cache and fetches the bundle again.
             var version = Path.Combine(AppContext.BaseDirectory, "content", "beach", "version");
             File.WriteAllText(version, "2");

@@ -178,7 +178,7 @@ namespace Scripts
 			}
 			else
 			{
-				body.AppendLine(string.Format("Built {0}", BuildManifest.Version));
+				body.AppendLine(string.Format("Built {0}", BuildManifest.BuildStartTime));
 			}
 
 			body.AppendLine(string.Format("Git Revision V{0}", BuildManifest.Revision));

@@ -96,6 +96,8 @@ public static class ContentServer
     {
         const string json = "application/json";
         var folder = Regex.Match(path, @"^/content(-dev)?/unity5/android/(hd|sd)/(.*)$");
+        if (folder.Success && !Online)
+            return ("503 Service Unavailable", "text/plain", Encoding.ASCII.GetBytes("offline"));
         if (folder.Success && folder.Groups[3].Value == "manifest.json")
             return ("200 OK", json, manifest);
         var scene = Regex.Match(folder.Groups[3].Value, @"^v\d+/(\w+)\.scene$");

@@ -59,7 +59,7 @@ namespace GameKit.IO
 
         public static string GetURL(string path)
         {
-            if (!Regex.IsMatch(path, "http|file|jar", RegexOptions.IgnoreCase))
+            if (!Regex.IsMatch(path, "^(http|file|jar)", RegexOptions.IgnoreCase))
             {
                 return "jar:file://" + path;
             }
@@ -110,9 +110,11 @@ namespace GameKit.IO
             }
 
 
-            // A CRC mismatch retries at once with no limit; any other error throws and ends the
-            // coroutine before the loader is hidden.
+            // A CRC mismatch retries at once, up to three downloads in all; any other error, or a
+            // third mismatch, stops the activity indicator and throws, which ends the coroutine
+            // before the loader is hidden.
             var ok = false;
+            var attempts = 0;
             do
             {
                 Analytics.TrackEvent("Loading", new Dictionary<string, object>(){{"scene", sceneName},{"url", url},{"isversioncached", isVersionCached}});
@@ -123,9 +125,10 @@ namespace GameKit.IO
                 yield return www;
 
                 if (!string.IsNullOrEmpty(www.error)) {
-                    if (www.error.Contains("CRC Mismatch")){
+                    if (www.error.Contains("CRC Mismatch") && ++attempts < 3){
                         continue;
                     }
+                    Handheld.StopActivityIndicator();
                     throw new IOException(string.Format("{0}, attempting to download {1}", www.error, url));
                 }
                 ok = true;

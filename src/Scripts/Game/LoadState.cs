@@ -58,11 +58,12 @@ namespace Scripts.Game
         private void LoadLayout(string fileName)
         {
             // A layout missing from Resources is skipped silently.
-            var prefab = UnityEngine.Object.Instantiate(Resources.Load(string.Format("UI/{0}", fileName), typeof(CanvasGroup)))
+            var prefab = Resources.Load(string.Format("UI/{0}", fileName), typeof(CanvasGroup))
                 as CanvasGroup;
 
             if (prefab != null)
             {
+                prefab = UnityEngine.Object.Instantiate(prefab);
                 prefab.transform.SetParent(parent.transform);
 
                 var rectTransform = prefab.GetComponent<RectTransform>();

@@ -80,7 +80,8 @@ namespace Scripts.Scene
             }
             else
             {
-                var silhouetteItem = slots.SingleOrDefault(slot => slot.Item.Equals(item));
+                // Slots left empty by a short queue hold no item.
+                var silhouetteItem = slots.SingleOrDefault(slot => slot.Item != null && slot.Item.Equals(item));
                 if (silhouetteItem != null)
                 {
                     silhouetteItem.OnCompleted();

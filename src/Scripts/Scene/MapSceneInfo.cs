@@ -50,7 +50,7 @@ namespace Scripts.Scene
                     // that scene counts as complete.
                     specialItemCount++;
                 }
-                return specialItemCount == PlayerData.MaxSpecialItemCount;
+                return specialItemCount >= PlayerData.MaxSpecialItemCount;
             });
         }
     }

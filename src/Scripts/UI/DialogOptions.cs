@@ -121,9 +121,9 @@ namespace Scripts.UI
 
 				if(musicToggle != null)
 				{
+					musicToggle.onValueChanged.RemoveAllListeners();
 					musicToggle.value = PlayerData.IsMusicOn ? 1 : 0;
 
-					musicToggle.onValueChanged.RemoveAllListeners();
 					musicToggle.onValueChanged.AddListener(value => 
 					{
 						bool isOn = Convert.ToBoolean(value);
@@ -136,9 +136,9 @@ namespace Scripts.UI
 
 				if(sfxToggle != null)
 				{
+					sfxToggle.onValueChanged.RemoveAllListeners();
 					sfxToggle.value = PlayerData.IsSfxOn ? 1 : 0;
 
-					sfxToggle.onValueChanged.RemoveAllListeners();
 					sfxToggle.onValueChanged.AddListener(value =>
 					{
 						bool isOn = Convert.ToBoolean(value);

@@ -67,9 +67,9 @@ namespace Scripts.UI
       UpdateScore();
       UpdateTime();
 
-      // Two or more touches, or one touch that is starting or moving, counts as a gesture such as
-      // a pinch or pan, so it is not scored as a click.
-      var isMultiTouch = Input.touchSupported && (Input.touchCount > 1 || (Input.touchCount == 1 && (Input.GetTouch(0).phase == TouchPhase.Began || Input.GetTouch(0).phase == TouchPhase.Moved)));
+      // Two or more touches, or one touch that is moving, counts as a gesture such as a pinch or
+      // pan, so it is not scored as a click; a tap begins on the frame of its click.
+      var isMultiTouch = Input.touchSupported && (Input.touchCount > 1 || (Input.touchCount == 1 && Input.GetTouch(0).phase == TouchPhase.Moved));
 
       if (Input.GetMouseButtonDown(0) && !IsCompleted && !isMultiTouch)
       {

@@ -146,9 +146,12 @@ namespace Scripts.UI
 			var www = new WWW(GetUrl(url));
 			yield return www;
 
+			// Without a manifest the stored versions and the cache are kept as they are.
 			if (!string.IsNullOrEmpty(www.error))
 			{
 				log.Error(www.error);
+				messageService.Send("OnPreLoaderComplete");
+				yield break;
 			}
 
 			DownloadManifest.LoadFromText(www.text);
@@ -202,7 +205,6 @@ namespace Scripts.UI
 					yield return www;
 				}
 
-				yield return www;
 				if (string.IsNullOrEmpty(www.error))
 				{
 					downloadedCount++;
@@ -235,6 +237,7 @@ namespace Scripts.UI
 
 		private IEnumerator WaitForInternet()
 		{
+			noInternet.SetActive(true);
 			yield return StartCoroutine(FadeIn(0.5f));
 
 			float t = 0f;

@@ -45,7 +45,7 @@ namespace Scripts.UI
 				if (logo != null)
 				{
 					logo.rectTransform.anchoredPosition =
-						new Vector2(0f, (float)Bounce.EaseOut(Mathf.Clamp(t, 0f, 1f), 1400d, -1260d, duration));
+						new Vector2(0f, (float)Bounce.EaseOut(Mathf.Clamp(t, 0f, 1f), 1400d, -1260d, 1d));
 				}
 
 				yield return null;

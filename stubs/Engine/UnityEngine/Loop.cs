@@ -387,7 +387,7 @@ namespace UnityEngine
         public TouchPhase phase;
     }
 
-    /// <summary>Mouse and keys; a tap is simulated as a mouse click (no touches are reported).</summary>
+    /// <summary>Mouse and keys; a tap is a mouse click and a one-finger touch that begins in that frame, as on Android.</summary>
     public static class Input
     {
         static bool tapPending, pressPending, down;
@@ -420,8 +420,8 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => button == 0 && down;
         public static bool anyKeyDown => down || keys.Count > 0;
         public static bool GetKeyUp(KeyCode key) => keys.Contains(key);
-        public static bool touchSupported => false;
-        public static int touchCount => 0;
-        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
+        public static bool touchSupported => true;
+        public static int touchCount => down ? 1 : 0;
+        public static Touch GetTouch(int index) => index < touchCount ? new Touch { position = pos, phase = TouchPhase.Began } : throw new ArgumentException("Index out of bounds.");
     }
 }
