@@ -105,7 +105,7 @@ namespace Tests
         public void PauseHidesTheHudResumesAndQuitsToTheMapOnYes()
         {
             var output = new PlayerRun(Prefs).Run(PlayerRun.ToMap + Enter + "tap 0 -1.5; wait 2; click ok; wait 1; click menu; wait 1; screen; click resume; wait 3; screen; click menu; wait 1; click map; wait 1; screen; click yes; wait 3; screen; "
-                + Enter + Complete + "wait 9; screen");
+                + Enter + Pass + "wait 1.2; click menu; wait 1; click resume; wait 1.5; " + Pass + "wait 1.5; screen; wait 9; screen");
             var screens = PlayerRun.Screens(output);
 
             Assert.Contains("[screen] hud_pause", screens[0]);
@@ -116,10 +116,13 @@ namespace Tests
             Assert.StartsWith("[screen] map", screens[3]);
             Assert.DoesNotContain("hud_scene", screens[3]);
 
+            // The last items found while the HUD slides back in complete the scene, and its input stays off.
+            Assert.Contains("button menu not-clickable", screens[4]);
+
             // The shield found in the play that was left does not count in the next play's summary.
             Assert.DoesNotContain("[exception]", output);
-            Assert.Contains("text lbl_newhighscore: New high score!", screens[4]);
-            Assert.DoesNotContain("lbl_shieldfound", screens[4]);
+            Assert.Contains("text lbl_newhighscore: New high score!", screens[5]);
+            Assert.DoesNotContain("lbl_shieldfound", screens[5]);
         }
 
         [Fact]

@@ -588,6 +588,12 @@ namespace Scripts.UI
         top.anchoredPosition = Vector2.zero;
       }
 
+      // A scene completed while the bars slid in keeps its input off.
+      if (IsCompleted)
+      {
+        yield break;
+      }
+
       // Input is re-enabled only according to PlayerData.IsFirstTimeScene. Otherwise it waits for
       // the help or unlock dialogs, whose close handlers enable it.
       SetIsEnabled(PlayerData.IsFirstTimeScene);
@@ -861,6 +867,13 @@ namespace Scripts.UI
       yield return StartCoroutine(shield.Scale(0.1f, 1.0f));
       yield return new WaitForSeconds(0.1f);
       yield return StartCoroutine(shield.Scale(0.1f, currentScale));
+
+      // As in OnSpecialItemComplete, a completed scene shows no shield dialog; the unlock dialog's
+      // close would turn its input back on.
+      if (IsCompleted)
+      {
+        yield break;
+      }
 
       // Adds one for the same reason: the saved count is updated only when the scene is completed.
       var shieldCount = PlayerData.GetSpecialItemCount(PlayerData.CurrentSceneName) + 1;
