@@ -25,7 +25,7 @@ namespace Scripts.Misc
 
         private void Show(GameObject prefab, object position)
         {
-            var go = (GameObject)Instantiate(prefab, (Vector3)position, Quaternion.identity);
+            var go = Instantiate(prefab, (Vector3)position, Quaternion.identity);
             go.transform.SetParent(transform, true);
             Destroy(go, 2.5f);
         }

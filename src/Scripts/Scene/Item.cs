@@ -54,7 +54,7 @@ namespace Scripts.Scene
         /// <summary>
         /// Marks the item as in play; its collider is switched on separately by SetIsEnabled.
         /// </summary>
-        public void SetSelectatble()
+        public void SetSelectable()
         {
             IsSelectable = true;
         }

@@ -21,7 +21,7 @@ namespace Scripts.Scene
 
         public override void Init(CanvasGroup group)
         {
-            log.Method("ItemListLarge");
+            log.Method("ItemListSilhouette");
             base.Init(group);
             // Slot order follows the image names, so sets are dealt to silhouette_item1 first;
             // each named image must exist under this list.
@@ -47,8 +47,8 @@ namespace Scripts.Scene
                 }
                 // Dequeues from the shared queue, so sets shown here are removed for every other
                 // holder of that queue.
-                var setItem = sets.Dequeue();
-                silhouetteItem.Init(setItem.Items[0], true);
+                var set = sets.Dequeue();
+                silhouetteItem.Init(set.Items[0], true);
             }
             // Registered on every fill; filling twice without unregistering registers the handlers
             // again.

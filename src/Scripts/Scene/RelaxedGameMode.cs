@@ -67,7 +67,7 @@ namespace Scripts.Scene
             log.DebugFormat("filteredSets {0}", filteredSets.Count());
             // Runs last, so only sets whose items all lie inside the list's visible bounds
             // survive; the bounds depend on the item mode.
-            filteredSets = FliterInBounds(filteredSets);
+            filteredSets = FilterInBounds(filteredSets);
             return this;
         }
 
@@ -91,13 +91,13 @@ namespace Scripts.Scene
             var foundIds = PlayerData.GetSpecialItems(Scene.Instance.SceneName).Split(new[] {','},
                 StringSplitOptions.RemoveEmptyEntries);
             var availableSpecialItems =
-                specialItems.Where(item1 => foundIds.Contains(item1.Id) == false)
+                specialItems.Where(item => foundIds.Contains(item.Id) == false)
                     .ToList();
             if (availableSpecialItems.Any())
             {
-                var specialItem1 = SelectAvailableSpecialItem(availableSpecialItems);
-                specialItem1.SetSelectatble();
-                specialItem1.SetActive(true);
+                var specialItem = SelectAvailableSpecialItem(availableSpecialItems);
+                specialItem.SetSelectable();
+                specialItem.SetActive(true);
             }
         }
 
@@ -112,7 +112,7 @@ namespace Scripts.Scene
 
             foreach (var hiddenItem in hiddenItems)
             {
-                hiddenItem.SetSelectatble();
+                hiddenItem.SetSelectable();
                 hiddenItem.SetActive(true);
             }
         }
@@ -139,22 +139,22 @@ namespace Scripts.Scene
             {
                 if (Scene.Instance.SceneName.Equals("beach"))
                 {
-                    var specialItem1 =
+                    var specialItem =
                         availableSpecialItems.SingleOrDefault(
-                            item1 => item1.Id.Equals("sc_beach_interstate4"));
-                    if (specialItem1 != null)
+                            item => item.Id.Equals("sc_beach_interstate4"));
+                    if (specialItem != null)
                     {
-                        return specialItem1;
+                        return specialItem;
                     }
                 }
                 if (Scene.Instance.SceneName.Equals("grandcanyon"))
                 {
-                    var specialItem1 =
+                    var specialItem =
                         availableSpecialItems.SingleOrDefault(
-                            item1 => item1.Id.Equals("sc_grandcanyon_interstate5"));
-                    if (specialItem1 != null)
+                            item => item.Id.Equals("sc_grandcanyon_interstate5"));
+                    if (specialItem != null)
                     {
-                        return specialItem1;
+                        return specialItem;
                     }
                 }
             }
@@ -186,7 +186,7 @@ namespace Scripts.Scene
             return width <= 60f && height <= 60f;
         }
 
-        private static List<Set> FliterInBounds(IEnumerable<Set> sets)
+        private static List<Set> FilterInBounds(IEnumerable<Set> sets)
         {
             var bounds = SceneLevels.ItemMode == ItemMode.Silhouette
                 ? MonoBehaviourSingleton<ItemClip>.Instance.silhouetteBounds
@@ -218,10 +218,10 @@ namespace Scripts.Scene
             {
                 itemList.FillItemList(setQueue);
             }
-            var nextInvisibleItemList = GetItemList(isSmallRequested == false);
-            if (nextInvisibleItemList != null)
+            var otherItemList = GetItemList(isSmallRequested == false);
+            if (otherItemList != null)
             {
-                nextInvisibleItemList.SetActive(false);
+                otherItemList.SetActive(false);
             }
         }
 

@@ -91,7 +91,7 @@ namespace Scripts.Scene
             messageService.Register<HiddenItem>("OnHiddenItemClicked", OnHiddenItemClicked);
             messageService.Register<Item>("ShowHintItem", OnShowHintItem);
             messageService.Register<Item>("ShowTip", OnShowTip);
-            messageService.Register<object>("EnableItems", EnabledItems);
+            messageService.Register<object>("EnableItems", EnableItems);
             messageService.Register("ReturnToMapEnd", ReturnToMapEnd);
             messageService.Register("OnSceneComplete", OnSceneComplete);
             messageService.Register("OnSceneOutOfTime", OnSceneOutOfTime);
@@ -146,22 +146,19 @@ namespace Scripts.Scene
             var size = DeviceManager.Instance.GetDownloadSize();
             // Example: baseUrl "x-dev/unity5", folder "Android", size "hd" gives
             // "x-dev/unity5/Android/hd".
-            var url = string.Format("{0}/{1}/{2}", baseUrl, DownloadHelper.GetRuntimeFolder(), size);
-            return url;
+            return string.Format("{0}/{1}/{2}", baseUrl, DownloadHelper.GetRuntimeFolder(), size);
         }
 
         public HiddenItem GetHiddenItem()
         {
             // Returns null when no hidden item is still selectable, unfound and not already
             // showing a hint or tip.
-            var hiddenItem = Items.OfType<HiddenItem>().FirstOrDefault(item => item.IsSelectable && !item.IsFound && !item.IsHint && !item.IsTip);
-            return hiddenItem;
+            return Items.OfType<HiddenItem>().FirstOrDefault(item => item.IsSelectable && !item.IsFound && !item.IsHint && !item.IsTip);
         }
 
         public SpecialItem1 GetSpecialItem1()
         {
-            var specialItem = Items.OfType<SpecialItem1>().FirstOrDefault(item => item.IsSelectable && !item.IsFound && !item.IsHint && !item.IsTip);
-            return specialItem;
+            return Items.OfType<SpecialItem1>().FirstOrDefault(item => item.IsSelectable && !item.IsFound && !item.IsHint && !item.IsTip);
         }
 
         public Item GetItemForTip()
@@ -197,7 +194,7 @@ namespace Scripts.Scene
 
         private void OnSceneOutOfTime()
         {
-            EnabledItems(false);
+            EnableItems(false);
         }
 
         private IEnumerator OnSceneDownloadedAction(AssetBundle assetBundle)
@@ -255,7 +252,7 @@ namespace Scripts.Scene
         private void OnSceneComplete()
         {
             PinchZoom.SetIsEnabled(false);
-            EnabledItems(false);
+            EnableItems(false);
         }
 
         private void ReturnToMapEnd()
@@ -268,7 +265,7 @@ namespace Scripts.Scene
         /// The argument arrives through the message service as object and must be a boxed bool, or
         /// the cast throws.
         /// </summary>
-        private void EnabledItems(object isEnabled)
+        private void EnableItems(object isEnabled)
         {
             foreach (var item in Items.Where(item => item.IsSelectable))
             {

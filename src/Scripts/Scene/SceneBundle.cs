@@ -31,10 +31,10 @@ namespace Scripts.Scene
             {
                 // Item ids are comma-separated; empty entries are dropped, so "a,,b" gives two
                 // ids.
-                var strings = serializableSet.items.Split(new[] {","}, StringSplitOptions.RemoveEmptyEntries);
+                var itemIds = serializableSet.items.Split(new[] {","}, StringSplitOptions.RemoveEmptyEntries);
                 // An unknown id yields null and the loop below then throws; a duplicated id makes
                 // SingleOrDefault throw.
-                var items = strings.Select(s => GetItem(s)).ToList();
+                var items = itemIds.Select(s => GetItem(s)).ToList();
                 var set = new Set
                 {
                     Id = serializableSet.id,

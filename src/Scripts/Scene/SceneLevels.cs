@@ -78,11 +78,11 @@ namespace Scripts.Scene
                 var gameModeString = gameMode.ToString().ToLower();
                 if (jObject[gameModeString] != null)
                 {
-                    var scenes = jObject[gameModeString].Children().ToList();
+                    var levels = jObject[gameModeString].Children().ToList();
                     // Levels cycle with play count. Example: 3 levels and 7 plays give index 1. An
                     // empty group makes this divide by zero.
-                    var index = playedCount%scenes.Count;
-                    ProcessData(scenes[index]);
+                    var index = playedCount%levels.Count;
+                    ProcessData(levels[index]);
                 }
             }
         }

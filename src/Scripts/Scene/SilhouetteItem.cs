@@ -9,7 +9,7 @@ namespace Scripts.Scene
     public class SilhouetteItem : MonoBehaviour
     {
         private Image image;
-        private Material sharedMaterial;
+        private Material silhouetteMaterial;
 
         [Range(0f, 1f)] public float alpha = 1f;
         [Range(0f, 1f)] public float effectAmount;
@@ -26,8 +26,8 @@ namespace Scripts.Scene
         {
             // Each silhouette gets its own material instance so fades on one image do not affect
             // the others.
-            sharedMaterial = new Material(Shader.Find("Custom/Silhouette"));
-            image.material = sharedMaterial;
+            silhouetteMaterial = new Material(Shader.Find("Custom/Silhouette"));
+            image.material = silhouetteMaterial;
             image.material.SetFloat("_EffectAmount", effectAmount);
             // The shader takes the inverse of alpha, so alpha 1 is passed as 0.
             image.material.SetFloat("_Alpha", 1 - alpha);
@@ -56,7 +56,7 @@ namespace Scripts.Scene
                 image.sprite = spriteRenderer.sprite;
             }
 
-            item.SetSelectatble();
+            item.SetSelectable();
             if (isFirstTime)
             {
                 effectAmount = 0f;

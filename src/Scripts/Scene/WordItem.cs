@@ -47,7 +47,7 @@ namespace Scripts.Scene
                 set.WordItem = this;
                 foreach (var item in set.Items)
                 {
-                    item.SetSelectatble();
+                    item.SetSelectable();
                 }
             }
             UpdateText();
