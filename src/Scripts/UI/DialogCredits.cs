@@ -38,12 +38,12 @@ namespace Scripts.UI
 
 			// The prefab must expose a Text named "data" after parenting, otherwise the credits
 			// text is never filled.
-			UnityEngine.Object targetObj = Resources.Load("credits", typeof( GameObject ));
-			GameObject resulObj = GameObject.Instantiate( targetObj ) as GameObject;
+			UnityEngine.Object creditsPrefab = Resources.Load("credits", typeof( GameObject ));
+			GameObject credits = GameObject.Instantiate( creditsPrefab ) as GameObject;
 
-			if(resulObj != null)
+			if(credits != null)
 			{
-				resulObj.transform.SetParent (transform, false);
+				credits.transform.SetParent (transform, false);
 
 				label = GetText("data");
 

@@ -17,7 +17,7 @@ namespace Scripts.UI
 	{
 		const float framesPerSecond = 14f;
 
-		static readonly string[] bit =
+		static readonly string[] bitPatterns =
 		{
 			"101010",
 			"010101",
@@ -37,27 +37,27 @@ namespace Scripts.UI
 		private Text bits3;
 		private Text bits4;
 
-		private Image no;
-		private Image yes;
+		private Image noInternetIcon;
+		private Image internetIcon;
 
 		public void Update()
 		{
 			// At 14 frames per second over 11 patterns the animation loops about every 0.79
 			// seconds.
-			int index = (int)(Time.time * framesPerSecond % bit.Length);
+			int index = (int)(Time.time * framesPerSecond % bitPatterns.Length);
 
-			bits1.text = bit[index];
-			bits2.text = bit[index];
-			bits3.text = bit[index];
-			bits4.text = bit[index];
+			bits1.text = bitPatterns[index];
+			bits2.text = bitPatterns[index];
+			bits3.text = bitPatterns[index];
+			bits4.text = bitPatterns[index];
 		}
 
 		public override void Init(CanvasGroup group)
 		{
 			base.Init(group);
 
-			no = GetImage("icon_no");
-			yes = GetImage("icon_yes");
+			noInternetIcon = GetImage("icon_no");
+			internetIcon = GetImage("icon_yes");
 
 			bits1 = GetText("bits1");
 			bits2 = GetText("bits2");
@@ -79,8 +79,8 @@ namespace Scripts.UI
 			}
 
 			// Assumes both icons exist; a missing one throws during init.
-			no.SetActive(true);
-			yes.SetActive(false);
+			noInternetIcon.SetActive(true);
+			internetIcon.SetActive(false);
 
 			messageService.Register("ShowNoInternet", Open);
 		}
@@ -101,12 +101,12 @@ namespace Scripts.UI
 
 			do
 			{
-				InternetChecker.Instance.GetHasInternet(b =>
+				InternetChecker.Instance.GetHasInternet(isOnline =>
 				{
-					hasInternet = b;
+					hasInternet = isOnline;
 
-					no.SetActive(!hasInternet);
-					yes.SetActive(hasInternet);
+					noInternetIcon.SetActive(!hasInternet);
+					internetIcon.SetActive(hasInternet);
 				});
 
 				yield return new WaitForSeconds(1f);

@@ -19,38 +19,38 @@ namespace Scripts.UI
 				throw new ArgumentNullException("Missing ScrollRect");
 			}
 
-			RectTransform result = scrollRect.content;
+			RectTransform content = scrollRect.content;
 
-			if(result == null)
+			if(content == null)
 			{
 				throw new ArgumentNullException("Missing ScrollRect content");
 			}
 
-			float total = 0;
+			float totalWidth = 0;
 
-			foreach(GameObject target in pages)
+			foreach(GameObject pagePrefab in pages)
 			{
-				GameObject resultObj = GameObject.Instantiate(target) as GameObject;
+				GameObject page = GameObject.Instantiate(pagePrefab) as GameObject;
 
-				if(resultObj != null)
+				if(page != null)
 				{
-					resultObj.transform.SetParent(result);
+					page.transform.SetParent(content);
 
-					RectTransform rect = resultObj.GetComponent<RectTransform>();
+					RectTransform rect = page.GetComponent<RectTransform>();
 					// Positions each page by its centre: widths 400 and 300 give x 200 and 550,
 					// total 700.
-					rect.anchoredPosition = new Vector2(total + rect.sizeDelta.x * 0.5f, 0);
+					rect.anchoredPosition = new Vector2(totalWidth + rect.sizeDelta.x * 0.5f, 0);
 
 					rect.localScale = new Vector3(1f, 1f, 1f);
 
-					total += rect.sizeDelta.x;
+					totalWidth += rect.sizeDelta.x;
 				}
 			}
 
-			result.sizeDelta = new Vector2(total, result.sizeDelta.y);
+			content.sizeDelta = new Vector2(totalWidth, content.sizeDelta.y);
 			// Shifts the content by half its width so the first page starts at the view's left
 			// edge.
-			result.anchoredPosition = new Vector2(result.sizeDelta.x * 0.5f, result.anchoredPosition.y);
+			content.anchoredPosition = new Vector2(content.sizeDelta.x * 0.5f, content.anchoredPosition.y);
 		}
 	}
 }

@@ -272,9 +272,9 @@ namespace Scripts.UI
 			yield return StartCoroutine(label.ScaleAndColor(1, 1f, 3f, Color.white, Color.clear));
 		}
 
-		private void OnSpecialItemClicked(SpecialItem1 specialItem1)
+		private void OnSpecialItemClicked(SpecialItem1 specialItem)
 		{
-			LogEx.Method(log, specialItem1);
+			LogEx.Method(log, specialItem);
 
 			isSpecialItemFound = true;
 		}

@@ -8,10 +8,10 @@ namespace Scripts.UI
 		{
 			base.Init(group);
 
-			var returnButtom = GetButton("return");
-			if (returnButtom != null)
+			var returnButton = GetButton("return");
+			if (returnButton != null)
 			{
-				returnButtom.onClick.AddListener(OnReturnButtonClick);
+				returnButton.onClick.AddListener(OnReturnButtonClick);
 			}
 
 			// Opens when the level runs out of time.

@@ -25,15 +25,15 @@ namespace Scripts.UI
 				// Set custom gameobjects active.
 				for (var i = 1; i <= specialItemCount; i++)
 				{
-					var foundItem = GetImage(string.Format("check{0}_found", i));
-					if (foundItem != null)
+					var found = GetImage(string.Format("check{0}_found", i));
+					if (found != null)
 					{
-						foundItem.SetActive(true);
+						found.SetActive(true);
 					}
-					var item = GetImage(string.Format("check{0}", i));
-					if (item != null)
+					var checkMark = GetImage(string.Format("check{0}", i));
+					if (checkMark != null)
 					{
-						item.SetActive(true);
+						checkMark.SetActive(true);
 					}
 				}
 

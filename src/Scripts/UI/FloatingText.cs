@@ -27,9 +27,9 @@ namespace Scripts.UI
 			// Requires an object named "UILocale" with a Locale component in the scene.
 			locale = GameObject.Find("UILocale").GetComponent<Locale.Locale>();
 			messageService = IoC.Resolve<IMessageService>();
-			messageService.Register("ShowScore", new System.Action<FloatingTextInfo>(ShowScore));
-			messageService.Register("ShowSpeedBonus", new System.Action<FloatingTextInfo>(ShowSpeedBonus));
-			messageService.Register("ShowComboBonus", new System.Action<FloatingTextInfo>(ShowComboBonus));
+			messageService.Register<FloatingTextInfo>("ShowScore", ShowScore);
+			messageService.Register<FloatingTextInfo>("ShowSpeedBonus", ShowSpeedBonus);
+			messageService.Register<FloatingTextInfo>("ShowComboBonus", ShowComboBonus);
 		}
 
 		private void ShowComboBonus(FloatingTextInfo info)
@@ -79,20 +79,20 @@ namespace Scripts.UI
 			return newText;
 		}
 
-		private IEnumerator StartScoreFloat(GameObject o)
+		private IEnumerator StartScoreFloat(GameObject popup)
 		{
-			var text = o.GetComponent<Text>();
+			var text = popup.GetComponent<Text>();
 			var canvasRenderer = text.GetComponent<CanvasRenderer>();
 
 			canvasRenderer.SetAlpha(0f);
 			yield return StartCoroutine(canvasRenderer.FadeAlpha(0f, 1f, 0.25f));
 			yield return new WaitForSeconds(0.5f);
 
-			var go = Instantiate(splineToShieldPrefab) as GameObject;
-			if (go == null) yield break;
+			var goSpline = Instantiate(splineToShieldPrefab) as GameObject;
+			if (goSpline == null) yield break;
 
-			var spline = go.GetComponent<BezierSpline>();
-			spline.SetControlPoint(0, o.transform.position);
+			var spline = goSpline.GetComponent<BezierSpline>();
+			spline.SetControlPoint(0, popup.transform.position);
 
 			// The spline end point is set for camera size 8 and relative to the camera; at size 4
 			// it is halved and then moved to the camera's position.
@@ -104,10 +104,10 @@ namespace Scripts.UI
 			spline.SetControlPoint(spline.ControlPointCount - 1, point);
 
 			// A walker is added only once, so a popup already carrying one keeps its own settings.
-			if (!o.GetComponent<SplineWalkerScreen>())
+			if (!popup.GetComponent<SplineWalkerScreen>())
 			{
-				o.AddComponent<SplineWalkerScreen>();
-				var splineWalker = o.GetComponent<SplineWalkerScreen>();
+				popup.AddComponent<SplineWalkerScreen>();
+				var splineWalker = popup.GetComponent<SplineWalkerScreen>();
 				splineWalker.duration = 0.95f;
 				splineWalker.spline = spline;
 				splineWalker.mode = SplineWalkerMode.Once;
@@ -118,13 +118,13 @@ namespace Scripts.UI
 			yield return new WaitForSeconds(0.4f);
 
 			yield return StartCoroutine(canvasRenderer.FadeAlpha(1f, 0f, 0.5f));
-			Destroy(o);
+			Destroy(popup);
 			Destroy(spline.gameObject);
 		}
 
-		private IEnumerator StartBonusFloat(GameObject o)
+		private IEnumerator StartBonusFloat(GameObject popup)
 		{
-			var text = o.GetComponent<Text>();
+			var text = popup.GetComponent<Text>();
 			var canvasRenderer = text.GetComponent<CanvasRenderer>();
 
 			canvasRenderer.SetAlpha(0f);
@@ -132,7 +132,7 @@ namespace Scripts.UI
 			yield return new WaitForSeconds(0.5f);
 
 			yield return StartCoroutine(canvasRenderer.FadeAlpha(1f, 0f, 1.5f));
-			Destroy(o);
+			Destroy(popup);
 		}
 	}
 

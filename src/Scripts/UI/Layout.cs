@@ -81,14 +81,14 @@ namespace Scripts.UI
 
         private void Localize()
         {
-            GameObject locale = GameObject.Find("UILocale");
+            GameObject localeObject = GameObject.Find("UILocale");
 
-            if (locale == null)
+            if (localeObject == null)
             {
                 return;
             }
 
-            this.locale = locale.GetComponent<Scripts.Locale.Locale>();
+            this.locale = localeObject.GetComponent<Scripts.Locale.Locale>();
         }
 
         #endregion

@@ -23,7 +23,7 @@ namespace Scripts.UI
         /// index 32 % 25 = 7.
         /// </summary>
         private const float framesPerSecond = 10.0f;
-        private string[] list;
+        private string[] packingTexts;
         private Text packingLabel;
         private Text progressLabel;
         private Text continueLabel;
@@ -37,15 +37,15 @@ namespace Scripts.UI
 
         public void Update()
         {
-            // list is loaded only when packingLabel exists, so this check also keeps list from
+            // packingTexts is loaded only when packingLabel exists, so this check also keeps packingTexts from
             // being used while null.
             if (this.packingLabel == null)
             {
                 return;
             }
 
-            int index = (int)((Time.time * ScreenLoader.framesPerSecond) % this.list.Length);
-            this.packingLabel.text = this.list[index];
+            int index = (int)((Time.time * ScreenLoader.framesPerSecond) % this.packingTexts.Length);
+            this.packingLabel.text = this.packingTexts[index];
         }
 
         #endregion
@@ -54,7 +54,7 @@ namespace Scripts.UI
 
         public override void Init(CanvasGroup group)
         {
-            LogEx.Method(log, "ScreenTitle");
+            LogEx.Method(log, "ScreenLoader");
             base.Init(group);
 
             // packing label
@@ -62,7 +62,7 @@ namespace Scripts.UI
 
             if (this.packingLabel != null)
             {
-                this.list = ResourcesHelper.LoadText("packing").Split(new char[] { '\n', ',' });
+                this.packingTexts = ResourcesHelper.LoadText("packing").Split(new char[] { '\n', ',' });
             }
 
             this.progressLabel = GetText("progress");
@@ -142,7 +142,7 @@ namespace Scripts.UI
 
             this.progressLabel.text = "100%";
             // Always shows the last packing entry as the final state.
-            this.packingLabel.text = this.list[this.list.Length - 1];
+            this.packingLabel.text = this.packingTexts[this.packingTexts.Length - 1];
             this.StartCoroutine(this.panel.FadeAlpha(1.0f, 0.0f, 0.2f, false));
 
             this.continueLabel.text = this.locale.GetText(Application.isMobilePlatform ? "@taptocontinue" : "@clicktocontinue");
