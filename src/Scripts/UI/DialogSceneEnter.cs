@@ -104,12 +104,12 @@ namespace Scripts.UI
 				blitzData.text = locale.GetFormatText("@blitz1", ConfigData.GetInt("scene.unlimitedunlock"));
 			}
 
-			var dIc = layoutManager.GetDialog("dialog-internetconnection");
-			if (dIc != null)
+			var internetDialog = layoutManager.GetDialog("dialog-internetconnection");
+			if (internetDialog != null)
 			{
 				// LoadScene disables the dialog, so closing the no-internet dialog must make it
 				// clickable again.
-				dIc.OnClosed += (sender, args) => SetInteractable(true);
+				internetDialog.OnClosed += (sender, args) => SetInteractable(true);
 			}
 
 			OnOpening += PreSetupDialog;
@@ -312,8 +312,8 @@ namespace Scripts.UI
 			// A stored version below 1 is treated as 1, so the cache lookup always uses a valid
 			// version.
 			var sceneDownloadVersion = Math.Max(1, PlayerData.GetSceneDownloadVersion(sceneFileName));
-			var sceneName = string.Format("{0}.scene", sceneFileName);
-			var versionCached = Caching.IsVersionCached(sceneName, sceneDownloadVersion);
+			var bundleName = string.Format("{0}.scene", sceneFileName);
+			var versionCached = Caching.IsVersionCached(bundleName, sceneDownloadVersion);
 			log.DebugFormat("version {0} isVersionCached {1}", sceneDownloadVersion, versionCached);
 
 			if (versionCached)

@@ -69,9 +69,9 @@ namespace Scripts.UI
 
       // Two or more touches, or one touch that is moving, counts as a gesture such as a pinch or
       // pan, so it is not scored as a click; a tap begins on the frame of its click.
-      var isMultiTouch = Input.touchSupported && (Input.touchCount > 1 || (Input.touchCount == 1 && Input.GetTouch(0).phase == TouchPhase.Moved));
+      var isGesture = Input.touchSupported && (Input.touchCount > 1 || (Input.touchCount == 1 && Input.GetTouch(0).phase == TouchPhase.Moved));
 
-      if (Input.GetMouseButtonDown(0) && !IsCompleted && !isMultiTouch)
+      if (Input.GetMouseButtonDown(0) && !IsCompleted && !isGesture)
       {
         // check if the click is a new click
         // Abs, as the Blitz clock counts down.
@@ -232,7 +232,7 @@ namespace Scripts.UI
           // The overlay is a filled image that OnHintCountDown drains from 1 to 0 while the hint
           // is cooling down.
           hintOverlay.type = Image.Type.Filled;
-          hintOverlay.fillOrigin = 2;
+          hintOverlay.fillOrigin = (int)Image.Origin360.Top;
           hintOverlay.fillClockwise = false;
           hintOverlay.fillAmount = 1.0f;
           hintOverlay.enabled = false;
@@ -454,8 +454,8 @@ namespace Scripts.UI
 
       // In Relaxed mode the count shows while below the maximum and is replaced by the checkmark
       // at the maximum. Other modes show only the disabled shield.
-      shieldLabel.SetActive((int)PlayerData.CurrentGameMode == (int)GameMode.Relaxed && shieldCount < PlayerData.MaxSpecialItemCount);
-      checkmark.SetActive((int)PlayerData.CurrentGameMode == (int)GameMode.Relaxed && shieldCount == PlayerData.MaxSpecialItemCount);
+      shieldLabel.SetActive(PlayerData.CurrentGameMode == GameMode.Relaxed && shieldCount < PlayerData.MaxSpecialItemCount);
+      checkmark.SetActive(PlayerData.CurrentGameMode == GameMode.Relaxed && shieldCount == PlayerData.MaxSpecialItemCount);
       empty.SetActive(PlayerData.CurrentGameMode == GameMode.Relaxed);
       disabled.SetActive(!(PlayerData.CurrentGameMode == GameMode.Relaxed));
     }

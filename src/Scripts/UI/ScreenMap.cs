@@ -245,16 +245,16 @@ namespace Scripts.UI
 		private void ResetPlayer()
 		{
             // cache off the version numbers which are not bundled and will not undo.
-            var cachedShieldVersion = MapSceneInfo.Scenes.ToDictionary(p => p.Value.Name, p => PlayerData.GetSceneDownloadVersion(p.Value.Name));
+            var cachedDownloadVersions = MapSceneInfo.Scenes.ToDictionary(p => p.Value.Name, p => PlayerData.GetSceneDownloadVersion(p.Value.Name));
 
             var language = PlayerData.Language;
 
 		    PlayerData.Reset();
 
-            // then restore the cached shield versions.
+            // then restore the cached download versions.
 		    PlayerData.Language = language;
 
-            foreach (var pair in cachedShieldVersion)
+            foreach (var pair in cachedDownloadVersions)
 			{
                 PlayerData.SetSceneDownloadVersion(pair.Key, pair.Value);
             }
@@ -309,14 +309,14 @@ namespace Scripts.UI
 		private void DebugAddShield()
 		{
 			// Find first scene that is not at max shields
-			var scene = MapSceneInfo.Scenes.FirstOrDefault(pair => PlayerData.GetSpecialItemCount(pair.Value.Name) < 5);
+			var scene = MapSceneInfo.Scenes.FirstOrDefault(pair => PlayerData.GetSpecialItemCount(pair.Value.Name) < PlayerData.MaxSpecialItemCount);
 			if (scene.Value != null)
 			{
 				// Get scene name
 				var sceneName = scene.Value.Name;
 
 				// Setup all possible shield ids
-				var allFoundIds = new List<string>
+				var allShieldIds = new List<string>
 				{
 					string.Format("sc_{0}_interstate1", sceneName),
 					string.Format("sc_{0}_interstate2", sceneName),
@@ -329,7 +329,7 @@ namespace Scripts.UI
 			    var foundIds = PlayerData.GetSpecialItems(sceneName).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
 				// Exclude shields already found
-				var unfoundIds = allFoundIds.Where(s => !foundIds.Contains(s)).ToList();
+				var unfoundIds = allShieldIds.Where(s => !foundIds.Contains(s)).ToList();
 				if (unfoundIds.Any())
 				{
 					// Add shield
@@ -461,16 +461,16 @@ namespace Scripts.UI
 
             // The current page is read from MapPage, which only changes after both fades finish.
             // Interaction stays off until then, so a second click cannot skip a page mid-fade.
-            var group1 = GetCanvasGroup(string.Format("page{0}", PlayerData.MapPage));
+            var outgoingPage = GetCanvasGroup(string.Format("page{0}", PlayerData.MapPage));
             // The outgoing page fades over 1.25 s, then the incoming page fades in over 1.5 s, one
             // after the other.
-            yield return StartCoroutine(group1.FadeAlpha(fadeFrom, fadeTo, 1.25f));
+            yield return StartCoroutine(outgoingPage.FadeAlpha(fadeFrom, fadeTo, 1.25f));
 
-            group1.SetActive(false);
+            outgoingPage.SetActive(false);
 
-            var group2 = GetCanvasGroup(string.Format("page{0}", page));
-		    group2.SetActive(true);
-            yield return StartCoroutine(group2.FadeAlpha(0, 1, 1.5f));
+            var incomingPage = GetCanvasGroup(string.Format("page{0}", page));
+		    incomingPage.SetActive(true);
+            yield return StartCoroutine(incomingPage.FadeAlpha(0, 1, 1.5f));
 
             // MapPage is committed only after the new page is fully shown, so the page buttons and
             // unlock checks below see the new page.
@@ -550,13 +550,13 @@ namespace Scripts.UI
             {
                 var sceneName = pair.Value.Name;
                 var id = pair.Key;
-                var specialItem = PlayerData.GetSpecialItemCount(sceneName);
+                var specialItemCount = PlayerData.GetSpecialItemCount(sceneName);
                 var label = GetText(string.Format("lbl_shieldcount{0}", id));
                 if (label != null)
                 {
                     // The invariant culture keeps the count free of locale-specific digit
                     // formatting.
-                    label.text = specialItem.ToString(CultureInfo.InvariantCulture);
+                    label.text = specialItemCount.ToString(CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -606,8 +606,8 @@ namespace Scripts.UI
             {
                 var sceneName = pair.Value.Name;
                 var id = pair.Key;
-                var specialItemComplete = GetImage(string.Format("checkmark{0}", id));
-                var specialItemCount = GetText(string.Format("lbl_shieldcount{0}", id));
+                var checkmark = GetImage(string.Format("checkmark{0}", id));
+                var countLabel = GetText(string.Format("lbl_shieldcount{0}", id));
                 // When enabled, this only turns checkmarks on for complete scenes. It never turns
                 // them off. The reset path uses false to clear them.
                 if (isEnabled)
@@ -616,14 +616,14 @@ namespace Scripts.UI
                     {
                         // GetImage and GetText are not null-checked here, so every scene needs
                         // both a "checkmark" and a "lbl_shieldcount" widget.
-                        specialItemComplete.SetActive(true);
-                        specialItemCount.SetActive(false);
+                        checkmark.SetActive(true);
+                        countLabel.SetActive(false);
                     }
                 }
                 else
                 {
-					specialItemComplete.SetActive(false);
-                    specialItemCount.SetActive(true);
+					checkmark.SetActive(false);
+                    countLabel.SetActive(true);
                 }
             }
 		}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -17,7 +16,6 @@ using Scripts.IO;
 using Scripts.Scene;
 using UnityEngine;
 using UnityEngine.UI;
-using Debug = UnityEngine.Debug;
 using Path = System.IO.Path;
 using Random = UnityEngine.Random;
 
@@ -187,9 +185,6 @@ namespace Scripts.UI
 
 		private IEnumerator DownloadScenes()
 		{
-			var timer = new Stopwatch();
-			timer.Start();
-
 			foreach (var scene in updateScenes)
 			{
 				var url = DownloadManifest.GetUrl(scene);
@@ -210,8 +205,6 @@ namespace Scripts.UI
 					downloadedCount++;
 				}
 			}
-
-			timer.Stop();
 
 			InternetChecker.Instance.GetHasInternet(hasInternet =>
 			{
@@ -245,9 +238,9 @@ namespace Scripts.UI
 			bool hasInternet = false;
 			do
 			{
-				InternetChecker.Instance.GetHasInternet((b) =>
+				InternetChecker.Instance.GetHasInternet((isOnline) =>
 				{
-					hasInternet = b;
+					hasInternet = isOnline;
 				});
 
 				checkConnectionLabel.text = locale.GetFormatText("@preloader3", (int)t);
@@ -272,8 +265,8 @@ namespace Scripts.UI
 
 				// Or if greater than 3 days update
 				var downloadDate = PlayerData.GetDownloadDateTime();
-				var days = DateTime.UtcNow - downloadDate;
-				if (days.Days < 3)
+				var sinceDownload = DateTime.UtcNow - downloadDate;
+				if (sinceDownload.Days < 3)
 				{
 					// Otherwise update only if the files fit in the free space
 					ulong totalSize = 0;
@@ -310,9 +303,9 @@ namespace Scripts.UI
 						return;
 					}
 
-					foreach (var push in root["scenes"].Children())
+					foreach (var sceneData in root["scenes"].Children())
 					{
-						this.scenes.Add(push["name"].Value<String>());
+						this.scenes.Add(sceneData["name"].Value<String>());
 					}
 				}
 			}
