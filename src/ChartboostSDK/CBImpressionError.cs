@@ -41,14 +41,12 @@ namespace ChartboostSDK
 		NoAdFound				= 6,
 
 		/// <summary>
-		/// Values are explicit, so an error arriving as an int maps by number. 7 has no member and
-		/// casts to an unnamed value.
+		/// Impression already visible
 		/// </summary>
 		ImpressionAlreadyVisible = 8,
 
 		/// <summary>
-		/// Members 8 and 9 have no description. Keep their numbers, since codes are matched by
-		/// value.
+		/// No host activity
 		/// </summary>
 		NoHostActivity			= 9,
 

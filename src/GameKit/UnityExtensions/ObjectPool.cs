@@ -48,7 +48,7 @@ namespace GameKit.UnityExtensions
 
         private static GameObject Create(GameObject prefab)
         {
-            var instance = (GameObject)Object.Instantiate(prefab);
+            var instance = Object.Instantiate(prefab);
             instance.SetActive(false);
             GetPool(prefab).Add(instance);
             return instance;

@@ -118,7 +118,7 @@ namespace Scripts.Game
             UnityEngine.Object.Destroy(splash.gameObject);
             yield return manager.Run(title.Show(1f));
 
-            // preloader
+            // loader and preloader
             InstanceScreen<ScreenLoader>(loaderPrefab, 3);
             yield return new WaitForFixedUpdate();
 

@@ -63,15 +63,15 @@ namespace Scripts.Game
 
             if (prefab != null)
             {
-                prefab = UnityEngine.Object.Instantiate(prefab);
-                prefab.transform.SetParent(parent.transform);
+                var layout = UnityEngine.Object.Instantiate(prefab);
+                layout.transform.SetParent(parent.transform);
 
-                var rectTransform = prefab.GetComponent<RectTransform>();
+                var rectTransform = layout.GetComponent<RectTransform>();
                 // Stretches the layout to fill the parent with zero offsets, whatever anchors the
                 // prefab had.
-                rectTransform.anchorMin = new Vector2(0f, 0f);
-                rectTransform.anchorMax = new Vector2(1f, 1f);
-                rectTransform.localScale = new Vector3(1f, 1f, 1f);
+                rectTransform.anchorMin = Vector2.zero;
+                rectTransform.anchorMax = Vector2.one;
+                rectTransform.localScale = Vector3.one;
                 rectTransform.offsetMin = Vector2.zero;
                 rectTransform.offsetMax = Vector2.zero;
             }

@@ -89,7 +89,7 @@ namespace Scripts.Game
             messageService.Register<string>("Social.ShowLeaderBoard", ShowLeaderBoard);
             messageService.Register<AchievementInfo>("Social.ReportAchievement", ReportAchievement);
             // Leaderboard ids take the form "scene.mode" with the mode lower-cased, e.g. scene
-            // "forest" in mode Hard gives "forest.hard".
+            // "beach" in mode Blitz gives "beach.blitz".
             messageService.Register<ScoreInfo>("Social.ReportScore", (scoreInfo) => ReportScore(string.Format("{0}.{1}", scoreInfo.SceneName, scoreInfo.GameMode.ToString().ToLower()), scoreInfo.Score));
         }
 

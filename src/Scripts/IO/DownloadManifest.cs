@@ -48,7 +48,7 @@ namespace Scripts.IO
         /// </summary>
         public static uint GetCRC(string fileName)
         {
-            return manifest.ContainsKey(fileName) ? manifest[fileName].CRC : (uint)0;
+            return manifest.ContainsKey(fileName) ? manifest[fileName].CRC : 0u;
         }
 
         public static int GetVersion(string fileName, int defaultValue = 1)

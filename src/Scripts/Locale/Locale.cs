@@ -90,12 +90,12 @@ namespace Scripts.Locale
             {
                 using (var reader = new JsonTextReader(sr))
                 {                    
-                    var middleware = JObject.Load(reader);
-                    if (middleware == null) { return; }
+                    var document = JObject.Load(reader);
+                    if (document == null) { return; }
 
                     // Each load replaces the whole table instead of merging, so only the last file
                     // loaded is used. A document without a "Strings" member throws here.
-                    strings = (Dictionary<string, string>)middleware["Strings"].ToObject(typeof(Dictionary<string, string>));   
+                    strings = (Dictionary<string, string>)document["Strings"].ToObject(typeof(Dictionary<string, string>));   
                 }
             }
         }

@@ -41,7 +41,7 @@ namespace Scripts.UI
 					// total 700.
 					rect.anchoredPosition = new Vector2(totalWidth + rect.sizeDelta.x * 0.5f, 0);
 
-					rect.localScale = new Vector3(1f, 1f, 1f);
+					rect.localScale = Vector3.one;
 
 					totalWidth += rect.sizeDelta.x;
 				}

@@ -74,7 +74,7 @@ namespace Scripts.UI
 				// Keeps world position while parenting, then resets scale to undo the parent's
 				// scale.
 				newText.transform.SetParent(transform, true);
-				newText.transform.localScale = new Vector3(1, 1, 1);
+				newText.transform.localScale = Vector3.one;
 			}
 			return newText;
 		}
