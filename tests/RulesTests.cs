@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: level choice, sets and strings.
+    /// Game rules: level choice, sets and locale strings.
     /// </summary>
     public class RulesTests
     {

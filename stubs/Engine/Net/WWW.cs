@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         private static readonly HttpClient client = new HttpClient();
         private volatile bool done;
-        private float received;
+        private float downloadProgress;
         private byte[] data;
         private string err;
         private AssetBundle bundle;
@@ -29,7 +29,7 @@ namespace UnityEngine
 
         public ThreadPriority threadPriority { get; set; }
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : received; } }
+        public float progress { get { return done ? 1f : downloadProgress; } }
         public string error { get { return err; } }
         public byte[] bytes { get { return data; } }
         public string text { get { return data == null ? "" : System.Text.Encoding.UTF8.GetString(data); } }
@@ -110,7 +110,7 @@ namespace UnityEngine
                         while ((n = await stream.ReadAsync(chunk)) > 0)
                         {
                             buffer.Write(chunk, 0, n);
-                            received = length > 0 ? Math.Min(1f, (float)buffer.Length / length) : 0f;
+                            downloadProgress = length > 0 ? Math.Min(1f, (float)buffer.Length / length) : 0f;
                         }
                         data = buffer.ToArray();
                         if (!response.IsSuccessStatusCode)

@@ -98,7 +98,7 @@ namespace UnityEngine
             if (data == null || data.Length < 24) return false;
             if (data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
             {
-                width = Be(data, 16, 4); height = Be(data, 20, 4);
+                width = ReadBigEndian(data, 16, 4); height = ReadBigEndian(data, 20, 4);
                 return true;
             }
             if (data[0] != 0xFF || data[1] != 0xD8) return false;
@@ -107,14 +107,14 @@ namespace UnityEngine
                 int marker = data[i + 1];
                 if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
                 {
-                    height = Be(data, i + 5, 2); width = Be(data, i + 7, 2);
+                    height = ReadBigEndian(data, i + 5, 2); width = ReadBigEndian(data, i + 7, 2);
                     return true;
                 }
-                i += 2 + Be(data, i + 2, 2);
+                i += 2 + ReadBigEndian(data, i + 2, 2);
             }
             return false;
         }
-        static int Be(byte[] b, int at, int n) { int v = 0; for (int i = 0; i < n; i++) v = (v << 8) | b[at + i]; return v; }
+        static int ReadBigEndian(byte[] b, int at, int n) { int v = 0; for (int i = 0; i < n; i++) v = (v << 8) | b[at + i]; return v; }
     }
 
     public sealed class Sprite : Object
